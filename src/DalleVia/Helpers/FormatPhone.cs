@@ -1,0 +1,31 @@
+using Android.Widget;
+using Java.Util;
+using PhoneNumbers;
+using Shared.Extensions;
+
+namespace DalleVia.Helpers
+{
+    public class FormatPhone
+    {
+        
+
+        private readonly string _phone;
+
+        public FormatPhone(string phone)
+        {
+            this._phone = phone;
+        }
+
+
+        public override string ToString()
+        {
+            if (_phone == null) return string.Empty;
+            PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
+            PhoneNumber numberProto = phoneUtil.Parse(_phone, "RU");
+            string nationalFormat = phoneUtil.Format(numberProto, PhoneNumberFormat.INTERNATIONAL);
+           
+            return nationalFormat;
+        }
+    
+	}
+}

@@ -1,0 +1,14 @@
+using Android.OS;
+using Shared.Models;
+using RalmeFen.Models;
+
+namespace DalleVia.Models.Database
+{
+    public static class CommonDb
+    {
+        public static ILocalDb GetDb()
+        {
+            return Build.VERSION.SdkInt >= BuildVersionCodes.N ? (ILocalDb)LocalDbAndroid.Instance : LocalDb.Instance;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+using Shared.Models;
+
+namespace Shared.Responces
+{
+    public class MessageResponse : ValidateError
+        
+    {
+            [JsonProperty("client_id")]
+        public int ClientId { get; set; }
+            [JsonProperty("debitor_id")]
+        public int DebitorId { get; set; }
+        public string Message { get; set; }
+    }
+}

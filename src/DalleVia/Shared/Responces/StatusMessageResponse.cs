@@ -1,0 +1,10 @@
+using Shared.Models;
+
+namespace Shared.Responces
+{
+    public class StatusMessageResponse : ValidateError
+    {
+        public bool Status { get; set; }
+        public string Message { get; set; }
+    }
+}

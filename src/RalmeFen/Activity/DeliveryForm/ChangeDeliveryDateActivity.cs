@@ -1,0 +1,12 @@
+using Android.App;
+using Shared.Models.Common;
+
+namespace RalmeFen.Activity.DeliveryForm
+{
+    [Activity(Theme = "@style/MyCustomTheme", Label = "RalmeFen", Icon = "@drawable/icon", NoHistory = true)]
+    public class ChangeDeliveryDateActivity : CommonDeliveryFormActivity
+    {
+        protected override string TitleBat => "Изменить дату доставки груза";
+        protected override DeliveryFormType DeliveryFormType => DeliveryFormType.ChangeDeliveryDate;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Models
+{
+    public class AnswerStatus
+    {
+        public bool Status { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using SQLite;
+
+namespace Shared.Models.Notification
+{
+    public class PushIdModel
+    {
+        #region Fields / Properties / Indexers
+        [PrimaryKey]
+        [AutoIncrement]
+        [SQLiteShared.PrimaryKey]
+        [SQLiteShared.AutoIncrement]
+        public int Id { get; set; }
+
+        public string PushId { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Models
+{
+    public class TerminalModel
+    {
+        public string TerminalJson { get; set; }
+    }
+}
