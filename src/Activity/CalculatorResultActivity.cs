@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using Shared.Models.Calculator;
 using Shared.Models.Calculator.LocalDbModels;
 using Shared.Models.Common;
+using Service = Shared.Models.Common.Service;
 using DalleVia.Models;
 using DalleVia.Models.Database;
 using DalleVia.WebService;
@@ -73,16 +74,16 @@ namespace RalmeFen.Activity
                     To = codeTo,
 
                     Height = decimal.Parse(_cargoParameters.Heigth.Replace(",", "."),
-                        numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                        style: System.Globalization.NumberStyles.AllowDecimalPoint),
                     Width = decimal.Parse(_cargoParameters.Width.Replace(",", "."),
-                        numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                        style: System.Globalization.NumberStyles.AllowDecimalPoint),
                     Length = decimal.Parse(_cargoParameters.Length.Replace(",", "."),
-                        numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                        style: System.Globalization.NumberStyles.AllowDecimalPoint),
 
                     CountPlace = int.Parse(_cargoParameters.Quantity),
                     Weight = int.Parse(_cargoParameters.Weigth),
                     Volume = decimal.Parse(_cargoParameters.Amount.Replace(",", "."),
-                        numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                        style: System.Globalization.NumberStyles.AllowDecimalPoint),
                     DeclaredPrice = int.Parse(_cargoParameters.Value),
 
                     PickUp = _calculator.IsTakeAwayInCity,
@@ -116,16 +117,16 @@ namespace RalmeFen.Activity
                         To = codeTo,
 
                         Height = decimal.Parse(_cargoParameters.Heigth.Replace(".", ","),
-                            numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                            style: System.Globalization.NumberStyles.AllowDecimalPoint),
                         Width = decimal.Parse(_cargoParameters.Width.Replace(".", ","),
-                            numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                            style: System.Globalization.NumberStyles.AllowDecimalPoint),
                         Length = decimal.Parse(_cargoParameters.Length.Replace(".", ","),
-                            numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                            style: System.Globalization.NumberStyles.AllowDecimalPoint),
 
                         CountPlace = int.Parse(_cargoParameters.Quantity),
                         Weight = int.Parse(_cargoParameters.Weigth),
                         Volume = decimal.Parse(_cargoParameters.Amount.Replace(".", ","),
-                            numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint),
+                            style: System.Globalization.NumberStyles.AllowDecimalPoint),
                         DeclaredPrice = int.Parse(_cargoParameters.Value),
 
                         PickUp = _calculator.IsTakeAwayInCity,

@@ -233,7 +233,7 @@ namespace RalmeFen.Activity
                 }
 
                 if (decimal.TryParse(input.Text.Replace(".", ","),
-                        numberStyles: System.Globalization.NumberStyles.AllowDecimalPoint,
+                        style: System.Globalization.NumberStyles.AllowDecimalPoint,
                         provider: new System.Globalization.CultureInfo("ru-RU"),
                         result: out var volume))
                 {

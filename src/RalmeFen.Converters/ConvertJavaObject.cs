@@ -4,7 +4,7 @@ namespace RalmeFen.Convertors
 {
     public static class ConvertJavaObject
     {
-        public static Object ConvertObjectToJavaObject<T>(T obj) => new JavaObjectWrapper<T> { Obj = obj };
+        public static Object ConvertObjectToJavaObject<T>(this T obj) => new JavaObjectWrapper<T> { Obj = obj };
 
         public static T Cast<T>(this Object obj) where T : class
         {

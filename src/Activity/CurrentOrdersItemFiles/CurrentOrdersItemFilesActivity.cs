@@ -139,12 +139,12 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles
             {
                 var currentDebitor = DebitorsHelper.GetCurrentDebitor();
                 var packet = WSRequestServices.GetDocument(
-                    id: currentDebitor.DebitorId,
+                    debitorId: currentDebitor.DebitorId,
                     saleNumber: saleNumber,
-                    type: documentForm.Type_code,
+                    typeCode: documentForm.Type_code,
                     number: documentForm.Number);
 
-                OrderDocument document = packet.order;
+                OrderDocument document = packet.result;
 
                 return document;
             }

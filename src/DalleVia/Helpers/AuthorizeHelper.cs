@@ -43,7 +43,7 @@ namespace DalleVia.Helpers
             currentDb.SaveItem(localUser);
         }
 
-        public static void LogOut(int device)
+        public static void LogOut(int device = 0)
         {
             UnregistrPushes(device);
             ClearUserData();

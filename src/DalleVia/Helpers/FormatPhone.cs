@@ -1,7 +1,6 @@
 using Android.Widget;
 using Java.Util;
 using PhoneNumbers;
-using Shared.Extensions;
 
 namespace DalleVia.Helpers
 {

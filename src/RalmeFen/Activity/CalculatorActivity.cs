@@ -15,19 +15,15 @@ using Shared.Models;
 using Shared.Models.Calculator;
 using Shared.Models.Calculator.LocalDbModels;
 using Shared.Models.Common;
-using Shared.Models.LocalDbModels;
-using Shared.Requests.Calculator;
+using Service = Shared.Models.Common.Service;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using DalleVia;
 using DalleVia.Helpers;
-using DalleVia.Models.Local;
 using DalleVia.WebService;
 using RalmeFen.Activity.Supers;
-using RalmeFen.Exceptions;
 using RalmeFen.Helpers;
-using RalmeFen.Views;
 using Exception = System.Exception;
 using Orientation = Android.Widget.Orientation;
 using Newtonsoft.Json;
@@ -114,7 +110,7 @@ namespace RalmeFen.Activity
             _isCod.Checked = _calculator?.IsCod ?? false;
             _isCod.CheckedChange += OnIsCodChange;
             
-            _summ = FindViewById<Views.InputWithCleverKeyboard>(Resource.Id.activity_calculator_input_summ);
+            _summ = FindViewById<InputWithCleverKeyboard>(Resource.Id.activity_calculator_input_summ);
             _summ.Enabled = _isCod.Checked;
             _summ.IsBackground = false;
             _summ.KeyPress += (sender, args) =>

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using Shared.Helpers;
 using Shared.Models.Order;
-using DalleVia.Enums;
 using RalmeFen.Activity.Supers;
 using RalmeFen.Adapters;
 using RalmeFen.Helpers;

@@ -6,15 +6,12 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Shared.Models.Order;
-using DalleVia.Context;
 using RalmeFen.Activity.Supers;
 using RalmeFen.Adapters;
 using RalmeFen.Helpers;
-using DalleVia.Enums;
 using DalleVia.Helpers;
 using DalleVia.WebService;
 using SearchView = Android.Support.V7.Widget.SearchView;
-using QueryTextListener = RalmeFen.Activity.Supers.QueryTextListener;
 using DalleVia.Models.Database;
 
 namespace RalmeFen.Activity

@@ -20,7 +20,7 @@ namespace RalmeFen.FCM
 
             if (user != null)
             {
-                NotificationService.RegisterNotHub();
+                FCM.NotificationService.RegisterNotHub();
             }
         }
     }

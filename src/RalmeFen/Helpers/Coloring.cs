@@ -4,7 +4,7 @@ using Android.Widget;
 
 namespace RalmeFen.Helpers
 {
-    public class Coloring
+    public static class Coloring
     {
         static Color GetColor(ColoringTheme theme)
         {
@@ -18,12 +18,12 @@ namespace RalmeFen.Helpers
             return color;
         }
 
-        public static void SetBackgroundColor(View view, ColoringTheme theme)
+        public static void SetBackgroundColor(this View view, ColoringTheme theme)
         {
             if (view != null) view.SetBackgroundColor(GetColor(theme));
         }
 
-        public static void SetTextColor(TextView view, ColoringTheme theme)
+        public static void SetTextColor(this TextView view, ColoringTheme theme)
         {
             if (view != null) view.SetTextColor(GetColor(theme));
         }

@@ -6,7 +6,7 @@ namespace RalmeFen.Helpers
 {
     public static class ListViewHelper
     {
-        public static void SetListViewHeightBasedOnChildren(ListView listView, int addition = 0)
+        public static void SetListViewHeightBasedOnChildren(this ListView listView, int addition = 0)
         {
             var listAdapter = listView.Adapter;
             if (listAdapter == null)

@@ -1,8 +1,6 @@
 using System;
 using DalleVia.WebService;
 using PhoneNumbers;
-using Shared.Classes;
-using DalleVia.Classes;
 using Error = DalleVia.Models.Database.Error;
 using DalleVia.Models;
 

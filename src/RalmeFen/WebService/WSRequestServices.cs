@@ -4,15 +4,12 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
-using Shared.Classes;
 using PhoneNumbers;
 using Shared.Helpers;
 using Shared.Models;
 using Shared.Models.Calculator;
 using Shared.Models.Calculator.InsuranceCompanies;
 using Shared.Models.Common;
-using Shared.Models.Config;
-using Shared.Models.Entities;
 using Shared.Models.Geography;
 using Shared.Models.Notification;
 using Shared.Models.Order;
@@ -21,7 +18,6 @@ using Shared.Responces;
 using DalleVia.Models;
 using DalleVia.Models.Database;
 using DalleVia.WebService;
-using RalmeFen.Classes;
 using RalmeFen.Models.Cabinet;
 using RalmeFen.Models.FindOrder;
 using RalmeFen.Models.Order;
@@ -69,7 +65,7 @@ namespace DalleVia.WebService
 		}
 
 		/// <summary>Данные по услугам</summary>
-		public static (List<Service> result, Error error) GetServices(bool access)
+		public static (List<Service> services, Error error) GetServices(bool access = false)
 		{
 			var instance = new WSHttpClient(access);
 			return instance.PostDataNew<List<Service>>(@"order/service/get-list");
@@ -314,7 +310,7 @@ namespace DalleVia.WebService
 			{
 				WSRequestEncode.AddParametr(formData, "date_start", dateStart);
 			}
-			var dateEnd = filter.DateBegin.HasValue ? DateHelper.GetKitDate(filter.DateBegin.Value) : "";
+			var dateEnd = filter.DateEnd.HasValue ? DateHelper.GetKitDate(filter.DateEnd.Value) : "";
 			if (!string.IsNullOrEmpty(dateEnd))
 			{
 				WSRequestEncode.AddParametr(formData, "date_end", dateEnd);
@@ -520,7 +516,7 @@ namespace DalleVia.WebService
 		}
 
 		/// <summary>Подтвердить повторную регистрацию</summary>
-		public static (MessageResponse, Error) ConfirmRepeatPassword(ConfirmRepeatRequest request, bool access)
+		public static (MessageResponse Response, Error Error) ConfirmRepeatPassword(ConfirmRepeatRequest request, bool access)
 		{
 			var instance = new WSHttpClient(access);
 			return instance.PostDataNew<MessageResponse>("personal/registration/confirm-repeat", new

@@ -71,6 +71,7 @@ namespace RalmeFen.Activity
       _pushCheck.Visibility = ViewStates.Visible;
       _pushCheck.Click += OnPushClick;
       _contactsLayer= FindViewById<LinearLayout>(Resource.Id.contacsLayer);
+      _pushLayer = FindViewById<LinearLayout>(Resource.Id.pushLayer);
       _contacts = FindViewById<TextView>(Resource.Id.contacts);
       _contactsType = FindViewById<TextView>(Resource.Id.contactsType);
       _apply = FindViewById<Button>(Resource.Id.apply);

@@ -85,7 +85,7 @@ namespace RalmeFen.Activity.DeliveryForm
             var currentUser = AuthorizeHelper.GetCurrentUser();
             var city = selectedTerminal.Id.ToString();
             var schedulesPacket = WSRequestServices.GetAddressSchedule(currentUser == null, city);
-            var schedules = schedulesPacket.answer;
+            var schedules = schedulesPacket.result;
 
             if (schedules == null)
             {
@@ -217,7 +217,7 @@ namespace RalmeFen.Activity.DeliveryForm
                 this.ShowItemsDialog(
                     title: "Время С:",
                     items: options,
-                    actionWhenClose: (selectedOption) =>
+                    onItemSelected: (selectedOption) =>
                     {
                         editText.Text = selectedOption.Title;
                         _selectedTimeFrom = selectedOption.Value;
@@ -249,7 +249,7 @@ namespace RalmeFen.Activity.DeliveryForm
                 this.ShowItemsDialog(
                     title: "Время По:",
                     items: options,
-                    actionWhenClose: (selectedOption) =>
+                    onItemSelected: (selectedOption) =>
                     {
                         editText.Text = selectedOption.Title;
                         _selectedTimeTo = selectedOption.Value;
@@ -274,14 +274,14 @@ namespace RalmeFen.Activity.DeliveryForm
             editText.Click += (object obj, EventArgs sender) =>
             {
                 this.ShowDatePicker(
-                    actionWhenClose: (selectedDate) =>
+                    onDateSelected: (selectedDate) =>
                     {
                         editText.Text = $"{selectedDate:dd.MM.yyyy}";
                         _selectedDate = selectedDate;
 
                         ClearTimes();
                     },
-                    startPosition: _selectedDate ?? DateTime.Now
+                    activeDate: _selectedDate ?? DateTime.Now
                 );
             };
 

@@ -10,6 +10,7 @@ using Gcm.Client;
 using Newtonsoft.Json;
 using Shared.Models.Calculator.LocalDbModels;
 using Shared.Models.Common;
+using Service = Shared.Models.Common.Service;
 using DalleVia.Helpers;
 using DalleVia.Models.Database;
 using DalleVia.WebService;

@@ -5,12 +5,11 @@ using System;
 using DalleVia;
 using DalleVia.Helpers;
 using DalleVia.Models;
-using DalleVia.WebService;
+using WebService = DalleVia.WebService;
 using RalmeFen.Activity.Supers;
 using RalmeFen.FCM;
 using Android.Content;
 using Android.Content.PM;
-using Xamarin.Content.PM;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
@@ -380,7 +379,7 @@ namespace RalmeFen.Activity
         private async Task LoginSucceeded(LocalUser client)
         {
             AuthorizeHelper.Login(client);
-            await NotificationService.RegisterNotHub();
+            await FCM.NotificationService.RegisterNotHub();
 
             Intent intent = new Intent(this, typeof(CurrentOrdersActivity));
             StartActivity(intent);

@@ -7,7 +7,6 @@ using Android.Widget;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using DalleVia.Services;
 using DalleVia;
 using RalmeFen.Activity.Supers;
 using Firebase.Iid;
@@ -15,11 +14,10 @@ using Firebase;
 using DalleVia.Helpers;
 using System.Threading.Tasks;
 using RestSharp;
-using DalleVia.WebService;
+using WebService = DalleVia.WebService;
 using Android.Content.PM;
 using Android.Content;
 using Shared.Models;
-using Xamarin.Content.PM;
 using System.Collections.Generic;
 using Shared.Models.Common;
 using DalleVia.Models.Database;
@@ -138,7 +136,7 @@ namespace RalmeFen.Activity
         public void OnAnimationEnd(Animator animation)
         {
             var result = AuthorizeHelper.CheckCurrentUser();
-            StartActivity(result == DalleVia.Helpers.ServerAnswer.OK ? typeof(CurrentOrdersActivity) : typeof(LoginActivity));
+            StartActivity(result == DalleVia.Helpers.ServerAnswer.Success ? typeof(CurrentOrdersActivity) : typeof(LoginActivity));
             Finish();
         }
 

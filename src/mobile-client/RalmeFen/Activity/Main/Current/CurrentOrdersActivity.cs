@@ -265,7 +265,6 @@ namespace RalmeFen.Activity
             if (_isLoading || _allLoaded)
                 return;
             _isLoading = true;
-            _offset += COUNT_OF_ORDERS;
             var newThread = new Thread(() =>
             {
                 int positionStart = _curretnOrderAdapter.Answer.Count;
@@ -283,6 +282,7 @@ namespace RalmeFen.Activity
                 TryShowError(errors);
                 if (answer != null)
                 {
+                    _offset += COUNT_OF_ORDERS;
                     try
                     {
                         _curretnOrderAdapter.Answer.AddRange(answer);

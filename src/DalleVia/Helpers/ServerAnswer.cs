@@ -1,0 +1,9 @@
+namespace DalleVia.Helpers
+{
+    public enum ServerAnswer
+    {
+        OK,
+        Success,
+        TokenExpired
+    }
+}

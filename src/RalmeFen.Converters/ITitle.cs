@@ -1,0 +1,7 @@
+namespace RalmeFen.Extensions
+{
+    public interface ITitle
+    {
+        string Title { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RalmeFen.Helpers
+{
+    public enum ColoringTheme
+    {
+        DalleVia,
+        Other
+    }
+}

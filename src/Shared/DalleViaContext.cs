@@ -1,0 +1,7 @@
+namespace Shared
+{
+    public static class DalleViaContext
+    {
+        public static string DeviceId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Models.Calculator
+{
+    public enum CostStatus
+    {
+        None,
+        Cheapest,
+        Fastest
+    }
+}

@@ -1,0 +1,8 @@
+namespace Shared.Models.Order
+{
+    public enum OrderFileType
+    {
+        Document,
+        Photo
+    }
+}
