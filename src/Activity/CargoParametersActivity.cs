@@ -207,7 +207,7 @@ namespace RalmeFen.Activity
             base.LoadAsyncElements();
             LoadParam();
 
-            _type = _insuranceCompanies?.Cargo_type?.FirstOrDefault(c=>c.Name?.ToLower()== "без особых условий");
+            _type = _insuranceCompanies?.Cargo_type?.FirstOrDefault(c=>c.Name?.ToLower()== (string.IsNullOrEmpty(_cargoTypeName) ? "без особых условий" : _cargoTypeName.ToLower()));
         }
         private void LoadParam()
         {

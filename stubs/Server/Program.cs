@@ -37,8 +37,7 @@ app.Map("/{**path}", async (HttpContext ctx, string path) =>
 	ctx.Response.ContentType = "application/json; charset=utf-8";
 	await ctx.Response.WriteAsync(JsonSerializer.Serialize(reply.Body, Store.Json));
 });
-Console.Out.WriteLine($"API listening on {uri}");
-Console.Out.Flush();
+app.Lifetime.ApplicationStarted.Register(() => { Console.Out.WriteLine($"API listening on {uri}"); Console.Out.Flush(); });
 app.Run();
 return 0;
 
@@ -173,12 +172,15 @@ public class Api
 			case "push/registration":
 				_store.Pushes.RemoveAll(x => x.Guid == P("guid") && x.Device == P("device"));
 				_store.Pushes.Add(new Push { Guid = P("guid"), Device = P("device"), Token = P("firebase_token"), ClientId = _user?.Id });
+				Console.Out.WriteLine($"push registration {P("guid")}/{P("device")}: {P("firebase_token")}");
 				return Ok(new { status = P("guid") != null && P("firebase_token") != null });
 			case "push/received":
 				Store.Send("push", P("id") ?? "-", "получение подтверждено");
 				return Ok(new { status = true });
 			case "push/unregister":
-				return Ok(new { status = _store.Pushes.RemoveAll(x => x.Guid == P("guid") && x.Device == P("device")) > 0 });
+				var removed = _store.Pushes.RemoveAll(x => x.Guid == P("guid") && x.Device == P("device"));
+				Console.Out.WriteLine($"push unregister {P("guid")}/{P("device")}: {P("firebase_token")} ({removed})");
+				return Ok(new { status = removed > 0 });
 			default: return Fail(404, "Метод не найден");
 		}
 	}

@@ -65,7 +65,7 @@ namespace DalleVia.WebService
 		}
 
 		/// <summary>Данные по услугам</summary>
-		public static (List<Service> services, Error error) GetServices(bool access = false)
+		public static (List<Service> services, Error error) GetServices(bool access = true)
 		{
 			var instance = new WSHttpClient(access);
 			return instance.PostDataNew<List<Service>>(@"order/service/get-list");

@@ -267,7 +267,7 @@ namespace Phone
                     _resumed = next;
                     next.DeviceResumed = true;
                     Call(next.DeviceResume);
-                    Call(next.DeviceBuildMenu);
+                    if (next.DeviceOptionsMenu == null) Call(next.DeviceBuildMenu); // later only on InvalidateOptionsMenu
                     Print("activity: " + next.GetType().Name);
                 }
                 if (previous != null && !previous.IsDestroyed && previous.DeviceStarted)

@@ -153,6 +153,7 @@ namespace Android.App
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate)
         {
             var dialog = new ProgressDialog(context) { Indeterminate = indeterminate };
+            dialog.SetCancelable(false); // as Android's static show: Back does not take it away
             dialog.SetTitle(title);
             dialog.SetMessage(message);
             dialog.Show();

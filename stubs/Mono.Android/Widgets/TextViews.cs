@@ -81,7 +81,7 @@ namespace Android.Widget
         public int Threshold { get; set; } = 2;
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
 
-        internal override void OnDeviceTextChanged() { if (!_block) _popup = IsFocused && Text.Length >= Threshold; }
+        internal override void OnDeviceTextChanged() { if (!_block) _popup = IsFocused && Adapter != null && Text.Length >= Threshold; }
 
         // The drop-down: the adapter's items that the text filters (as ArrayAdapter's filter does), while the field has focus.
         internal IList<object> DeviceSuggestions =>

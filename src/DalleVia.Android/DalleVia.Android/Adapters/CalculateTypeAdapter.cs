@@ -105,7 +105,7 @@ namespace RalmeFen.Adapters
             {
                 day = $"{time.ToString()} рабочих дней";
             }
-            if (time.ToString().EndsWith("2") || time.ToString().EndsWith("3") || time.ToString().EndsWith("4"))
+            if ((time < 10 || time > 20) && (time.ToString().EndsWith("2") || time.ToString().EndsWith("3") || time.ToString().EndsWith("4")))
             {
                 day = $"{time.ToString()} рабочих дня";
             }

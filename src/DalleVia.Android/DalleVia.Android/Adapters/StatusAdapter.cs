@@ -96,7 +96,8 @@ namespace RalmeFen.Adapters
 
         private static string RenderDate(Status status)
         {
-            return $"{status.Date} {status.Time}".Trim();
+            var date = System.DateTime.TryParse(status.Date, out var parsed) ? parsed.ToString("dd.MM.yyyy") : status.Date;
+            return $"{date} {status.Time}".Trim();
         }
     }
 }

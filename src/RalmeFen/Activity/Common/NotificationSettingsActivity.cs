@@ -131,6 +131,7 @@ namespace RalmeFen.Activity
       _contactsType.Text = "Почта";
       _contacts.Text = _userInfo?.Email;
       _options.Visibility = ViewStates.Visible;
+      _pushLayer.Visibility = ViewStates.Gone;
       SetNotificationAdapter(_mode);
       _emailCheck.SetBackgroundColor(ColoringTheme.DalleVia);
       _emailCheck.Visibility = ViewStates.Visible;
@@ -149,6 +150,7 @@ namespace RalmeFen.Activity
       _contactsType.Text = "Телефон";
       _contacts.Text = new FormatPhone(_userInfo?.Phone).ToString();
       _options.Visibility = ViewStates.Visible;
+      _pushLayer.Visibility = ViewStates.Gone;
       SetNotificationAdapter(_mode);
       _smsCheck.SetBackgroundColor(ColoringTheme.DalleVia);
       _emailCheck.Visibility = ViewStates.Gone;
@@ -181,9 +183,7 @@ namespace RalmeFen.Activity
     protected override void SetDatasAfterLoad()
     {
       base.SetDatasAfterLoad();
-      _mode = "email";
-      _contactsType.Text = "Почта";
-      SetNotificationAdapter(_mode);
+      OnEmailClick(this, System.EventArgs.Empty);
     }
 
     protected override void AfterDebitorChanged()

@@ -46,6 +46,11 @@ namespace RalmeFen.Activity
       _phone = FindViewById<TextView>(Resource.Id.phone);
       _actualAddress = FindViewById<TextView>(Resource.Id.actualAddress);
       _legalAddress = FindViewById<TextView>(Resource.Id.legalAddress);
+      _companyName.LongClick += (sender, args) => CopyHelper.Copy(_companyName.Text, this);
+      _actualAddress.LongClick += (sender, args) => CopyHelper.Copy(_actualAddress.Text, this);
+      _legalAddress.LongClick += (sender, args) => CopyHelper.Copy(_legalAddress.Text, this);
+      _phone.LongClick += (sender, args) => CopyHelper.Copy(_answer?.Phone, this);
+      _innKpp.LongClick += (sender, args) => CopyHelper.Copy(_innKpp.Text, this);
     }
 
     protected override void LoadAsyncElements()
@@ -90,18 +95,13 @@ namespace RalmeFen.Activity
       _actualAddress.Text = _answer.Actual_address;
       _legalAddress.Text = _answer.Legal_address;
       _phone.Text = new FormatPhone(_answer.Phone).ToString();
-
-      _companyName.LongClick += (sender, args) => CopyHelper.Copy(_companyName.Text, this);
-      _actualAddress.LongClick += (sender, args) => CopyHelper.Copy(_actualAddress.Text, this);
-      _legalAddress.LongClick += (sender, args) => CopyHelper.Copy(_legalAddress.Text, this);
-      _phone.LongClick += (sender, args) => CopyHelper.Copy(_answer.Phone, this);
-      _innKpp.LongClick += (sender, args) => CopyHelper.Copy(_innKpp.Text, this);
     }
 
     private void RenderInnKpp()
     {
       if (!string.IsNullOrEmpty(_answer.Inn) && !string.IsNullOrEmpty(_answer.Kpp))
       {
+        _innKppTitle.Text = "инн/кпп";
         _innKpp.Text = _answer.Inn + "/" + _answer.Kpp;
       }
       else if (!string.IsNullOrEmpty(_answer.Inn) && string.IsNullOrEmpty(_answer.Kpp))

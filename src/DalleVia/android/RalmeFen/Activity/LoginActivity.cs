@@ -289,7 +289,7 @@ namespace RalmeFen.Activity
                     }
                 }
 
-                username = $"{_countrys[_indexSelectCountry]?.Code?.ToLower()}{_txtParamPhone.Text}";
+                username = string.IsNullOrEmpty(_txtParamPhone.Text) ? "" : $"{_countrys[_indexSelectCountry]?.Code?.ToLower()}{_txtParamPhone.Text}";
             }
             else
             {

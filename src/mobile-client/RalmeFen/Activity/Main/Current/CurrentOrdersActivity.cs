@@ -242,7 +242,7 @@ namespace RalmeFen.Activity
         {
             try
             {
-                var order = _answer[position];
+                var order = _curretnOrderAdapter.Answer[position];
                 var intent = new Android.Content.Intent(this, typeof(CurrentOrdersItemActivity));
                 intent.PutExtra("number", order.Sale_number);
                 intent.PutExtra("cargo_number", order.Cargo_number);
@@ -300,13 +300,13 @@ namespace RalmeFen.Activity
                             _allLoaded = true;
 
                         }
-                        _isLoading = false;
 
                     }
                     catch (Exception ex)
                     {
                     }
                 }
+                _isLoading = false;
 
             });
             newThread.Start();
@@ -314,10 +314,15 @@ namespace RalmeFen.Activity
         private void UpdateAll()
         {
             _offset = 0;
+            _allLoaded = false;
             LoadData();
             _refresher.Refreshing = false;
         }
         protected override void AfterDebitorChanged()
+        {
+            UpdateAll();
+        }
+        protected override void OnInternetAppeared()
         {
             UpdateAll();
         }
