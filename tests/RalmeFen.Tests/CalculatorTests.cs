@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using DalleVia.WebService;
 using Shared.Models.Calculator;
 using Xunit;
@@ -16,13 +15,6 @@ namespace RalmeFen.Tests
             "type activity_calculator_input_to Нов", "item activity_calculator_input_to 0"
         };
 
-        // CargoParametersActivity loads the cargo types with no loader showing: wait as a user would before using them.
-        static void OpenParameters(Phone phone)
-        {
-            phone.Do("tap activity_calculator_input_parameters");
-            Thread.Sleep(1500);
-        }
-
         [Fact]
         public void CalculatorComputesTariffsKeepsInputAndBasketClearsIt()
         {
@@ -33,7 +25,7 @@ namespace RalmeFen.Tests
                 home = phone.Home;
                 phone.Do("tap calculator");
                 phone.Do(Cities);
-                OpenParameters(phone);
+                phone.Do("tap activity_calculator_input_parameters");
                 var saved = phone.Do("tap calculator_cargo_param_dimensionBtn", "pick 0",
                     "type calculator_cargo_param_lengthInput 100", "type calculator_cargo_param_widthInput 50", "type calculator_cargo_param_heightInput 40",
                     "screen", "type calculator_cargo_param_weightInput 120", "type calculator_cargo_param_quantInput 2",
@@ -43,7 +35,7 @@ namespace RalmeFen.Tests
                 Assert.Contains("\"Москва (г. Москва)\"", saved);
                 Assert.Contains("toast: Выберите страхового агента", phone.Do("tap activity_calculator_apply_btn"));
 
-                OpenParameters(phone);
+                phone.Do("tap activity_calculator_input_parameters");
                 var insurers = phone.Do("tap calculator_cargo_param_saveBtn", "tap activity_calculator_input_services", "check switcherService", "tap companyName", "screen");
                 Assert.Contains("\"Ставка  0,6 %\"", insurers);
                 Assert.Contains("\"Стоимость 240 ₽\"", insurers);
@@ -77,7 +69,7 @@ namespace RalmeFen.Tests
             using var phone = new Phone(api);
             Assert.Contains("activity_calculator_invalidate TextView", phone.Do("tap calculator", "tap activity_calculator_apply_btn", "screen"));
 
-            OpenParameters(phone);
+            phone.Do("tap activity_calculator_input_parameters");
             var parameters = phone.Do("tap calculator_cargo_param_saveBtn",
                 "type calculator_cargo_param_cargoInput 8", "type calculator_cargo_param_weightInput 12.5", "tap calculator_cargo_param_saveBtn", "screen");
             Assert.Contains("toast: Поле Длина не заполнено или заполнено неправильно", parameters);

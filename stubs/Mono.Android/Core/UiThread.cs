@@ -16,6 +16,8 @@ namespace Phone
         static bool _busy;
         static int _background;
 
+        static UiThread() => DiagnosticListener.AllListeners.Subscribe(new Network());
+
         public static bool IsCurrent => Thread.CurrentThread == _thread;
 
         public static void Post(Action action) => PostDelayed(action, 0);
@@ -70,6 +72,25 @@ namespace Phone
         internal static void BackgroundStarted() { lock (_lock) _background++; }
 
         internal static void BackgroundEnded() { lock (_lock) { _background--; _lastWork = _clock.ElapsedMilliseconds; } }
+
+        // The phone's network: a request in flight keeps the app busy, since the app's own threads wait for its answer.
+        sealed class Network : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this, (name, a, b) => true);
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key.EndsWith("HttpRequestOut.Start")) BackgroundStarted();
+                else if (e.Key.EndsWith("HttpRequestOut.Stop")) BackgroundEnded();
+            }
+
+            public void OnCompleted() { }
+
+            public void OnError(Exception error) { }
+        }
 
         static void Loop()
         {
