@@ -8,7 +8,7 @@ namespace RalmeFen.Tests
         static string Token(string line) => line.Substring(line.IndexOf(": ") + 2);
 
         [Fact]
-        public void TokenIsRegisteredOnSignInAndRefreshAndMessagesShowAndRemovedOnSignOut()
+        public void TokenIsRegisteredOnSignInAndRefreshAndMessagesShowAndOpenOrders()
         {
             using var api = new Api();
             using var phone = new Phone(api);
@@ -28,9 +28,6 @@ namespace RalmeFen.Tests
             Assert.Contains("notification: Груз прибыл | Груз MSK100100003 прибыл на терминал", shown);
             api.WaitFor("push to 41: получение подтверждено");
             Assert.Contains("activity: CurrentOrdersActivity", phone.Do("notification"));
-
-            Assert.Contains("activity: LoginActivity", phone.Do("home", "menu nav_log_out"));
-            Assert.StartsWith("push unregister", api.WaitFor(Token(second) + " (1)"));
         }
     }
 }

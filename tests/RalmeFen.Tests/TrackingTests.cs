@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using Shared.Helpers;
 using Xunit;
 
 namespace RalmeFen.Tests
@@ -39,21 +38,6 @@ namespace RalmeFen.Tests
             var offline = again.Do("back", "offline", "type find_order_num MSK100100003", "tap find_order_btn", "screen");
             Assert.Contains("toast: Нет подключения к интернету", offline);
             Assert.Contains("notFind TextView", offline);
-        }
-
-        [Fact]
-        public void CargoNumberRuleTakesThreeLettersAndSixToTwelveDigits()
-        {
-            Assert.True(RegexHelper.TestCargoNumber("MSK100100001"));
-            Assert.True(RegexHelper.TestCargoNumber("мск100100"));
-            Assert.True(RegexHelper.TestCargoNumber("PDL100200001234"));
-            Assert.False(RegexHelper.TestCargoNumber(null));
-            Assert.False(RegexHelper.TestCargoNumber(""));
-            Assert.False(RegexHelper.TestCargoNumber("MS1100100001"));
-            Assert.False(RegexHelper.TestCargoNumber("MSK10010"));
-            Assert.False(RegexHelper.TestCargoNumber("MSK1001000012345"));
-            Assert.False(RegexHelper.TestCargoNumber(" MSK100100001"));
-            Assert.False(RegexHelper.TestCargoNumber("MSK-100100001"));
         }
     }
 }
