@@ -10,7 +10,7 @@ namespace RalmeFen.Tests
         {
             using var api = new Api();
             using var phone = new Phone(api);
-            phone.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
+            phone.SignIn();
             var sunday = DateTime.Today.AddDays(7 - (int)DateTime.Today.DayOfWeek);
             var monday = sunday.AddDays(1);
 

@@ -33,7 +33,7 @@ namespace RalmeFen.Tests
         {
             using var api = new Api();
             using var phone = new Phone(api);
-            phone.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
+            phone.SignIn();
             Assert.Contains("activity: CabinetActivity", phone.Do("home", "menu nav_cash"));
             Assert.Contains("activity: CalculatorActivity", phone.Do("home", "menu nav_calculator"));
             Assert.Contains("screen: CurrentOrdersActivity", phone.Do("back", "screen"));

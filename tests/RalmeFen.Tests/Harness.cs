@@ -91,6 +91,9 @@ namespace RalmeFen.Tests
             Started = Do();
         }
 
+        /// <summary>Signs the seeded client in by phone on the login screen.</summary>
+        public string SignIn() => Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
+
         /// <summary>Sends the commands and gives all the device printed for them.</summary>
         public string Do(params string[] commands)
         {

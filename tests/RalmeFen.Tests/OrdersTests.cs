@@ -8,13 +8,6 @@ namespace RalmeFen.Tests
 {
     public class OrdersTests
     {
-        static Phone SignedIn(Api api)
-        {
-            var phone = new Phone(api);
-            Assert.Contains("activity: CurrentOrdersActivity", phone.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn"));
-            return phone;
-        }
-
         static string[] Numbers(string screen) => Regex.Matches(screen, "Number TextView \"(\\w+)\"").Select(m => m.Groups[1].Value).ToArray();
 
         // Row N of payer 1001 shows its order N + 1 (numbers end in the order's index).
@@ -29,7 +22,8 @@ namespace RalmeFen.Tests
         public void CurrentOrdersLoadTwentyFiveAtATimeInTurnAndStartAgain()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            Assert.Contains("activity: CurrentOrdersActivity", phone.SignIn());
             var first = phone.Do("screen");
             AssertInTurn(first, 0, 10);
             Assert.Matches("Number TextView \"MSK100100001\"\\s+Status TextView \"Оформлен\"\\s+CityA TextView \"Москва\"\\s+TextView \"→\"\\s+CityB TextView \"Санкт-Петербург\"\\s+"
@@ -53,7 +47,8 @@ namespace RalmeFen.Tests
         public void FilterShowsOnlyMatchingOrdersIsKeptAndClearedByBasket()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            Assert.Contains("activity: CurrentOrdersActivity", phone.SignIn());
             var today = DateTime.Today;
             Assert.Equal(new[] { "MSK100100001", "NNV100100002", "MSK100100003" }, Numbers(phone.Do("menu menu_plus", "tap week", "tap apply", "screen")));
 
@@ -80,7 +75,8 @@ namespace RalmeFen.Tests
         public void OrderDetailsShowCargoBillServicesRequisitesAndCopyTheNumber()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            Assert.Contains("activity: CurrentOrdersActivity", phone.SignIn());
             var details = phone.Do("item current_recyclerView 2", "item current_item_requisites 2", "screen");
             Assert.Contains("screen: CurrentOrdersItemActivity \"MSK100100003\"", details);
             Assert.Matches("current_item_adrA_text TextView \"Москва\"\\s+TextView \"Куда\"\\s+current_item_adrB_text TextView \"Новосибирск\"\\s+TextView \"Груз\"\\s+"
@@ -100,7 +96,8 @@ namespace RalmeFen.Tests
         public void OrderFilesAreGroupedAndSavedToDownloadsThenOffered()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            Assert.Contains("activity: CurrentOrdersActivity", phone.SignIn());
             var files = phone.Do("item current_recyclerView 4", "tap current_item_files_button", "screen");
             Assert.Matches("group_title TextView \"Документы\"[^\\[]+\\[1\\][^\\[]+\"Экспедиторская расписка\"[^\\[]+\\[2\\][^\\[]+\"Акт выполненных работ\"[^\\[]+"
                 + "\\[3\\][^\\[]+\"Счёт на оплату\"[^\\[]+\\[4\\]\\s+LinearLayout\\s+current_orders_item_files_group_title TextView \"Фотографии\"", files);

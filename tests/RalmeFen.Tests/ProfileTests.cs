@@ -6,20 +6,14 @@ namespace RalmeFen.Tests
 {
     public class ProfileTests
     {
-        static Phone SignedIn(Api api)
-        {
-            var phone = new Phone(api);
-            phone.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
-            return phone;
-        }
-
         static string Switch(bool on, string name) => $"\"{name}\"\\s+notificationSettingsItemToggle Switch \\[{(on ? "x" : " ")}\\]";
 
         [Fact]
         public void ProfileShowsCurrentPayerAndLongTapCopiesAField()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            phone.SignIn();
 
             var profile = phone.Do("menu nav_cash", "screen");
             Assert.Contains("screen: CabinetActivity \"Профиль\"", profile);
@@ -45,7 +39,8 @@ namespace RalmeFen.Tests
         public void DrawerHeaderSwitchesPayerAndOrdersReload()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            phone.SignIn();
 
             var drawer = phone.Do("home", "item headerSpinner 0", "screen");
             Assert.Matches("headerName TextView \"ООО «Ромашка»\"\\s+headerBalance TextView \"15 250,50 ₽\"", drawer);
@@ -62,7 +57,8 @@ namespace RalmeFen.Tests
         public void NotificationSettingsAreSavedAndShownAgain()
         {
             using var api = new Api();
-            using var phone = SignedIn(api);
+            using var phone = new Phone(api);
+            phone.SignIn();
 
             var email = phone.Do("menu nav_notification", "screen");
             Assert.Contains("contactsType TextView \"Почта\"\n      contacts TextView \"ivanov@example.ru\"", email);

@@ -12,7 +12,7 @@ namespace RalmeFen.Tests
         {
             using var api = new Api();
             using var phone = new Phone(api);
-            phone.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
+            phone.SignIn();
 
             var first = api.WaitFor("push registration");
             Assert.Equal(152, Token(first).Length);

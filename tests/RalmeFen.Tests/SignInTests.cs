@@ -77,7 +77,7 @@ namespace RalmeFen.Tests
             using (var phone = new Phone(api))
             {
                 home = phone.Home;
-                phone.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
+                phone.SignIn();
                 var guid = api.WaitFor("push registration ").Split(' ')[2];
                 Assert.Contains("activity: LoginActivity", phone.Do("home", "menu nav_log_out"));
                 Assert.Matches(@"[ (]1\)?$", api.WaitFor("push unregister " + guid));

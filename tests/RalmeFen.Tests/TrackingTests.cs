@@ -31,7 +31,7 @@ namespace RalmeFen.Tests
             }
 
             using var again = new Phone(api, home);
-            again.Do("type etEnterData 9161234567", "type password Cargo2024", "tap signIn");
+            again.SignIn();
             Assert.Contains("find_order_num EditText \"MSK100100005\"", again.Do("home", "menu nav_find_order", "screen"));
             Assert.Contains("screen: OrderStatusesActivity \"№ MSK100100005\"", again.Do("key find_order_num enter", "screen"));
 
