@@ -61,6 +61,7 @@ namespace RalmeFen.Activity
 
             string haveDoc = Intent.GetStringExtra("haveDoc");
             
+            var cargoTypeCode = Android.App.Application.Context.GetSharedPreferences("CargoType", Android.Content.FileCreationMode.Private).GetString("cargoType", "").Trim();
              
 
             try
@@ -85,6 +86,7 @@ namespace RalmeFen.Activity
                     Volume = decimal.Parse(_cargoParameters.Amount.Replace(",", "."),
                         style: System.Globalization.NumberStyles.AllowDecimalPoint),
                     DeclaredPrice = int.Parse(_cargoParameters.Value),
+                    CargoTypeCode = cargoTypeCode,
 
                     PickUp = _calculator.IsTakeAwayInCity,
                     Delivery = _calculator.IsDeliveryInCity,
@@ -128,6 +130,7 @@ namespace RalmeFen.Activity
                         Volume = decimal.Parse(_cargoParameters.Amount.Replace(".", ","),
                             style: System.Globalization.NumberStyles.AllowDecimalPoint),
                         DeclaredPrice = int.Parse(_cargoParameters.Value),
+                        CargoTypeCode = cargoTypeCode,
 
                         PickUp = _calculator.IsTakeAwayInCity,
                         Delivery = _calculator.IsDeliveryInCity,

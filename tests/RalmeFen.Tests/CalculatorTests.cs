@@ -47,7 +47,8 @@ namespace RalmeFen.Tests
                 Assert.Contains("\"12 рабочих дней\"", result);
                 Assert.Contains("\"8 рабочих дней\"", result);
                 Assert.Contains("\"Жёсткая упаковка\"", result);
-                Assert.Contains("\"Страхование (СК «Надёжный щит»", result);
+                Assert.Contains("\"Страхование (СК «Надёжный щит», 0.6%)\"", result);
+                Assert.Contains("subItemCost TextView \"240 ₽\"", result);
             }
 
             using (var again = new Phone(api, home))
