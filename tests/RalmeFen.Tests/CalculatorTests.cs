@@ -36,7 +36,9 @@ namespace RalmeFen.Tests
                 Assert.Contains("toast: Выберите страхового агента", phone.Do("tap activity_calculator_apply_btn"));
 
                 phone.Do("tap activity_calculator_input_parameters");
-                var insurers = phone.Do("tap calculator_cargo_param_saveBtn", "tap activity_calculator_input_services", "check switcherService", "tap companyName", "screen");
+                Assert.Contains("switcherService Switch [x]", phone.Do("tap calculator_cargo_param_saveBtn", "tap activity_calculator_input_services",
+                    "check switcherService", "scroll services 1", "scroll services 0", "screen"));
+                var insurers = phone.Do("tap companyName", "screen");
                 Assert.Contains("\"Ставка  0,6 %\"", insurers);
                 Assert.Contains("\"Стоимость 240 ₽\"", insurers);
                 Assert.Contains("activity_calculator_input_services TextView \"Жёсткая упаковка\"",

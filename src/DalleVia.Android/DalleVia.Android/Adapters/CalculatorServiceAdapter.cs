@@ -47,10 +47,7 @@ namespace RalmeFen.Adapters
             LayoutInflater inflater = (LayoutInflater) _context.GetSystemService (Context.LayoutInflaterService);
             convertView = inflater.Inflate (Resource.Layout.activity_calculator_services_item, null);
             convertView.FindViewById<TextView>(Resource.Id.itemName).Text = service.Name;
-            if (_saveServices != null && _saveServices.Any())
-            {
-                convertView.FindViewById<Switch>(Resource.Id.switcherService).Checked = _saveServices[position].Checked;
-            }
+            convertView.FindViewById<Switch>(Resource.Id.switcherService).Checked = _switches[position];
             Switch itemSwitch = convertView.FindViewById<Switch>(Resource.Id.switcherService);
             itemSwitch.CheckedChange += null;
             itemSwitch.CheckedChange += delegate(object sender, CompoundButton.CheckedChangeEventArgs args)
