@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using DalleVia.WebService;
 using Shared.Models.Calculator;
+using Shared.Models.Calculator.LocalDbModels;
+using SQLite;
 using Xunit;
 
 namespace RalmeFen.Tests
@@ -63,6 +65,22 @@ namespace RalmeFen.Tests
                 Assert.Contains("activity_calculator_input_services TextView \"Выбрать\"", cleared);
                 Assert.Contains("hint \"Город отправления\"", again.Do("back", "tap calculator", "screen"));
             }
+        }
+
+        [Fact]
+        public void ServicesSavedWhenTheListWasShorterShowAndSave()
+        {
+            using var api = new Api();
+            var home = Directory.CreateTempSubdirectory("phone").FullName;
+            using (var db = new SQLiteConnection(Path.Combine(Directory.CreateDirectory(Path.Combine(home, "Documents")).FullName, "Appdatabase1.db3")))
+            {
+                // saved when the carrier offered one service
+                db.CreateTable<ServicesModel>();
+                db.Insert(new ServicesModel { OptionsJson = "[{\"Code\":\"01\",\"Name\":\"Жёсткая упаковка\",\"Checked\":true}]" });
+            }
+            using var phone = new Phone(api, home);
+            Assert.Contains("activity_calculator_input_services TextView \"Жёсткая упаковка, Паллетирование\"", phone.Do("tap calculator",
+                "tap activity_calculator_input_services", "scroll services 2", "check switcherService", "tap apply", "screen"));
         }
 
         [Fact]

@@ -76,8 +76,8 @@ namespace RalmeFen.Adapters
                 
                 temp.AddRange(Enumerable.Select(_switches, (t, i) => new Shared.Models.Common.Service
                 {
-                    Name = _saveServices[i].Name,
-                    Code = _saveServices[i].Code,
+                    Name = _services[i].Name,
+                    Code = _services[i].Code,
                     Checked = t
                 }));
 
