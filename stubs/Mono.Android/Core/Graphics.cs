@@ -71,6 +71,7 @@ namespace Android.Graphics.Drawables
     {
         internal int ResourceId;
         internal Color? Tint;
+        public Drawable Mutate() => this;
     }
 
     public class ColorDrawable : Drawable

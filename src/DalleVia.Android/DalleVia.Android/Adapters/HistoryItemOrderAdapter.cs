@@ -84,6 +84,7 @@ namespace RalmeFen.Adapters
                 background = (GradientDrawable) ResourcesCompat.GetDrawable(_context.Resources,
                     Resource.Drawable.small_circle, null);
             }
+            background.Mutate();
             switch (status)
             {
                 case "00":
