@@ -153,6 +153,7 @@ namespace RalmeFen.Activity
                 }
                 catch (Exception e)
                 {
+                    Toast.MakeText(this, "Некоторые поля заполнены неправильно", ToastLength.Short).Show();
                     this.Finish(); }
             }
 
@@ -162,6 +163,7 @@ namespace RalmeFen.Activity
         protected override void LoadAsyncElements()
         {
             base.LoadAsyncElements();
+            if (_requestData == null) return;
 
             var user = AuthorizeHelper.GetCurrentUser();
             (List<CalculateResult> calculate, Error error) = WSRequestServices.GetCalculateResult(_requestData, user == null);
