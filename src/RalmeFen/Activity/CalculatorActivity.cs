@@ -239,6 +239,7 @@ namespace RalmeFen.Activity
 
             var isByMobile = currentUser == null;
             var regionsResult = WSRequestServices.GetRegions(isByMobile);
+            TryShowError(regionsResult.Item2);
             var regions = regionsResult.Item1;
 
             if (citiesList != null && regions != null)
