@@ -43,6 +43,11 @@ namespace RalmeFen.Helpers
             for (var i = 0; i < adapter.ItemCount; i++)
             {
                 var holder = listView.FindViewHolderForAdapterPosition(i);
+                if (holder == null)
+                {
+                    holder = adapter.OnCreateViewHolder(listView, adapter.GetItemViewType(i));
+                    adapter.OnBindViewHolder(holder, i);
+                }
                 if (holder != null)
                 {
                     var view = holder.ItemView;
