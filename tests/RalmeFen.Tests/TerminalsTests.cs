@@ -28,7 +28,7 @@ namespace RalmeFen.Tests
             Assert.Contains("message \"Позвонить по номеру +74951234568?\"", phone.Do("pick 1", "screen"));
             Assert.Contains("intent: android.intent.action.DIAL tel:+74951234568", phone.Do("button neutral"));
             Assert.Contains("intent: android.intent.action.SEND text/plain {android.intent.extra.EMAIL=msk@example-cargo.ru}", phone.Do("tap terminals_card_emails"));
-            Assert.Contains("intent: android.intent.action.VIEW geo:0,0?q=55.8046,37.5885(г. Москва, ул. Складочная, д. 1, стр. 6)&z=14", phone.Do("tap terminals_card_map"));
+            Assert.Contains("intent: android.intent.action.VIEW geo:0,0?q=55.8046,37.5885(%D0%B3.%20%D0%9C%D0%BE%D1%81%D0%BA%D0%B2%D0%B0%2C%20%D1%83%D0%BB.%20%D0%A1%D0%BA%D0%BB%D0%B0%D0%B4%D0%BE%D1%87%D0%BD%D0%B0%D1%8F%2C%20%D0%B4.%201%2C%20%D1%81%D1%82%D1%80.%206)&z=14", phone.Do("tap terminals_card_map"));
 
             var offline = phone.Do("back", "offline", "item terminals_list 0", "screen");
             Assert.Contains("toast: Нет подключения к интернету", offline);
