@@ -59,11 +59,6 @@ namespace RalmeFen.Adapters
             currentHolder.Date.Visibility = ViewStates.Gone;
             currentHolder.Number.Text = answer.Cargo_number;
             FontHelper.SetFont(currentHolder.Number, _context);
-            currentHolder.Number.LongClick += (sender, args) =>
-            {
-                CopyHelper.Copy(currentHolder.Number.Text, _context);
-            };
-            currentHolder.Number.Click += (sender, args) => OnClick(position);
             var payment = answer.Payment;
             currentHolder.Payment.Text = payment?.Name;
             currentHolder.Price.Text = answer.Price?.ToString("N", new NumberFormatInfo
@@ -86,6 +81,11 @@ namespace RalmeFen.Adapters
                     Selected = true
                 }
             };
+            holder.Number.LongClick += (sender, args) =>
+            {
+                CopyHelper.Copy(holder.Number.Text, _context);
+            };
+            holder.Number.Click += (sender, args) => OnClick(holder.Position);
             return holder;
         }
 
@@ -102,6 +102,7 @@ namespace RalmeFen.Adapters
             } else {
                 shape = (GradientDrawable)ResourcesCompat.GetDrawable(_context.Resources, Resource.Drawable.status_shape, null);
             }
+            shape.Mutate();
             switch (status?.Code)
             {
                 case "00":
