@@ -32,6 +32,9 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles.Components
 
             ViewForImage.SetImageBitmap(null);
             ViewForImage.Visibility = ViewStates.Gone;
+
+            ItemView.FindViewById<View>(Resource.Id.divider).Visibility = ViewStates.Visible;
+            Model = null;
         }
     }
 }
