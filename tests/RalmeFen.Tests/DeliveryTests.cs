@@ -42,5 +42,18 @@ namespace RalmeFen.Tests
             Assert.Contains("toast: Заявка отправлена.", changed);
             api.WaitFor($"Изменение даты доставки груза по грузу MSK100100003 на {monday.AddDays(1):dd.MM.yyyy} с 09:00 до 18:00");
         }
+
+        [Fact]
+        public void DeliveryHoursAreThoseOfTheTerminalInTheOrdersDestination()
+        {
+            using var api = new Api();
+            using var phone = new Phone(api);
+            phone.SignIn();
+            var saturday = DateTime.Today.AddDays(6 - (int)DateTime.Today.DayOfWeek);
+            var hours = phone.Do("item current_recyclerView 1", "tap current_item_deliver_button", "tap OptionsToDate_EditText", $"date {saturday:yyyy-MM-dd}",
+                "tap OptionsToTime_EditText_From", "screen");
+            Assert.Matches("dialog on top: AlertDialog \"Время С:\"\\s+\\[0\\] \"10:00\"", hours);
+            Assert.EndsWith("[6] \"16:00\"", hours.TrimEnd());
+        }
     }
 }

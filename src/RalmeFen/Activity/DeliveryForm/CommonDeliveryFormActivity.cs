@@ -70,7 +70,7 @@ namespace RalmeFen.Activity.DeliveryForm
             catch (Exception e)
             { }
 
-            Terminal selectedTerminal = terminals.FirstOrDefault();
+            Terminal selectedTerminal = terminals.FirstOrDefault(t => t.City.Code == _order.To?.Code);
 
             if (selectedTerminal == null)
             {
