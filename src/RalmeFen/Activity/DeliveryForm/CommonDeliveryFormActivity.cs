@@ -334,17 +334,11 @@ namespace RalmeFen.Activity.DeliveryForm
         {
             RunOnUiThread(() => { atStart?.Invoke(); });
 
-            await Task.Run(() =>
-            {
-                RunOnUiThread(() =>
-                {
-                    TrySendForm();
-                    atEnd?.Invoke();
-                });
-            });
+            await TrySendForm();
+            atEnd?.Invoke();
         }
 
-        private void TrySendForm()
+        private async Task TrySendForm()
         {
             Shared.Models.Common.DeliveryForm form = Shared.Models.Common.DeliveryForm.Create(f =>
             {
@@ -363,7 +357,7 @@ namespace RalmeFen.Activity.DeliveryForm
                 return;
             }
 
-            DeliveryFormResponse response = form.Send();
+            DeliveryFormResponse response = await Task.Run(() => form.Send());
             if (!response.Status)
             {
                 Toast.MakeText(this, $"Произошла ошибка попробуйте позднее.", ToastLength.Short).Show();
