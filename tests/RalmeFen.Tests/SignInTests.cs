@@ -63,6 +63,7 @@ namespace RalmeFen.Tests
             phone.Do("screen"); // the dialog shows again half a second later
             Assert.Contains("toast: Успешная смена пароля",
                 phone.Do("type personal_password_input Summer2025", "type passord_confirm_input Summer2025", "button positive"));
+            Assert.Matches("\\[25\\]\\s+CardView CardView\\s+Number TextView \"\\w{3}100100026\"", phone.Do("scroll current_recyclerView 20", "scroll current_recyclerView 25", "screen"));
 
             phone.Do("home", "menu nav_log_out");
             Assert.Contains("Неверный логин или пароль", phone.Do("type etEnterData 9161234567", "type password " + password, "tap signIn"));

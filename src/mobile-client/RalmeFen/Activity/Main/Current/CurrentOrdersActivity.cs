@@ -193,12 +193,14 @@ namespace RalmeFen.Activity
                                 });
                                 return;
                             }
+                            _offset = 0;
                             var (answer, errors) = WSRequestServices.GetList(COUNT_OF_ORDERS, _offset, _filter, debitor.DebitorId);
                             TryShowError(errors);
                             if (answer != null)
                             {
                                 _offset += COUNT_OF_ORDERS;
                                 _answer = answer;
+                                RunOnUiThread(SetDatasAfterLoad);
                             }
                         }
                         isShow = true;
