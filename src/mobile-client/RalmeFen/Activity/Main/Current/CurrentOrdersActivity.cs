@@ -278,6 +278,7 @@ namespace RalmeFen.Activity
                     {
                         Toast.MakeText(this, "Ошибка! Возможно, нет доступа в интернет", ToastLength.Short).Show();
                     });
+                    _isLoading = false;
                     return;
                 }
                 var (answer, errors) = WSRequestServices.GetList(COUNT_OF_ORDERS, _offset, _filter, debitor.DebitorId);
