@@ -269,8 +269,6 @@ namespace RalmeFen.Activity
             _isLoading = true;
             var newThread = new Thread(() =>
             {
-                int positionStart = _curretnOrderAdapter.Answer.Count;
-
                 var debitor = DebitorsHelper.GetCurrentDebitor();
                 if (debitor == null)
                 {
@@ -288,13 +286,13 @@ namespace RalmeFen.Activity
                     _offset += COUNT_OF_ORDERS;
                     try
                     {
-                        _curretnOrderAdapter.Answer.AddRange(answer);
-
-                        int itemCount = _curretnOrderAdapter.Answer.Count - positionStart;
+                        int itemCount = answer.Count;
                         if (itemCount > 0)
                         {
                             RunOnUiThread(() =>
                             {
+                                int positionStart = _curretnOrderAdapter.Answer.Count;
+                                _curretnOrderAdapter.Answer.AddRange(answer);
                                 _curretnOrderAdapter.NotifyItemRangeInserted(positionStart, itemCount);
                             });
                         }
