@@ -42,7 +42,7 @@ namespace RalmeFen.Adapters
         private void Init()
         {
             _previousPosition = CurrentItem;
-            SetOnPageSelectedListener(new ImageZoomViewPageOnPageChangeListener(this));
+            AddOnPageChangeListener(new ImageZoomViewPageOnPageChangeListener(this));
         }
 
         public class ImageZoomViewPageOnPageChangeListener : ViewPager.SimpleOnPageChangeListener,

@@ -367,7 +367,10 @@ namespace Android.Support.V4.View
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        readonly List<IOnPageChangeListener> _pageChangeListeners = new List<IOnPageChangeListener>();
+
         public int CurrentItem { get; set; }
+        public void AddOnPageChangeListener(IOnPageChangeListener listener) => _pageChangeListeners.Add(listener);
 
         public interface IOnPageChangeListener
         {
