@@ -15,6 +15,7 @@ namespace RalmeFen.Adapters
     {
     private readonly Context _context;
     private readonly List<List<Partner>> _groups;
+    private readonly List<int> _roles = new List<int>();
     private readonly NestedScrollView _scroll;
 
         public RequisitesAdapter(Context context, Partner customer, Partner sender, Partner recipient, NestedScrollView scroll)
@@ -26,16 +27,19 @@ namespace RalmeFen.Adapters
             {
                 names.Add(customer);
                 _groups.Add(names);
+                _roles.Add(0);
             }
             if (null != sender)
             {
                 names = new List<Partner> { sender };
                 _groups.Add(names);
+                _roles.Add(1);
             }
             if (null != recipient)
             {
                 names = new List<Partner> { recipient };
                 _groups.Add(names);
+                _roles.Add(2);
             }
 
             _scroll = scroll;
@@ -141,7 +145,7 @@ namespace RalmeFen.Adapters
             convertView = inflater.Inflate(Resource.Layout.currentOrder_recycler_requsites_header, null);
             var icon = convertView.FindViewById<ImageView>(Resource.Id.currentOrderRecyclerRequisitesHeaderIcon);
             icon.Rotation = isExpanded ? 180 : 0;
-            switch (groupPosition)
+            switch (_roles[groupPosition])
             {
                 case 0:
                     convertView.FindViewById<TextView>(Resource.Id.currentOrderRecyclerRequisitesHeaderType).Text =
