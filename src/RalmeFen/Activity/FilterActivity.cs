@@ -138,6 +138,7 @@ namespace RalmeFen.Activity
                     }
                     SetClearButtons();
                     SetClearPeriod();
+                    InvalidateOptionsMenu();
                 });
                 var defDate = date.Text == "До" 
                     ? _dateEnd.Text 
@@ -193,6 +194,7 @@ namespace RalmeFen.Activity
                 _dateBegin.Text = string.Empty;
                 _dateEnd.Text = string.Empty;
                 SetClearButtons();
+                InvalidateOptionsMenu();
                 return;
             }
 
