@@ -72,7 +72,7 @@ namespace RalmeFen.Helpers
             if (fileName.EndsWith(".xls") || fileName.EndsWith(".xlsx"))
                 return "application/vnd.ms-excel";
             if (fileName.EndsWith(".zip") || fileName.EndsWith(".rar"))
-                return "application/x-wav";
+                return fileName.EndsWith(".zip") ? "application/zip" : "application/rar";
             if (fileName.EndsWith(".rtf"))
                 return "application/rtf";
             if (fileName.EndsWith(".wav") || fileName.EndsWith(".mp3"))
