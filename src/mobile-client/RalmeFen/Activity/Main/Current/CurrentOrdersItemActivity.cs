@@ -181,6 +181,10 @@ namespace RalmeFen.Activity
             {
                 _order = null;
                 _document = new DocumentForm();
+                RunOnUiThread(() =>
+                {
+                    Toast.MakeText(this, "Не удалось загрузить заказ.", ToastLength.Short).Show();
+                });
             }
         }
 
