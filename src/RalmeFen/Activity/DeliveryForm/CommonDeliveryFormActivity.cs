@@ -360,7 +360,7 @@ namespace RalmeFen.Activity.DeliveryForm
             DeliveryFormResponse response = await Task.Run(() => form.Send());
             if (!response.Status)
             {
-                Toast.MakeText(this, $"Произошла ошибка попробуйте позднее.", ToastLength.Short).Show();
+                Toast.MakeText(this, response.Message ?? $"Произошла ошибка попробуйте позднее.", ToastLength.Short).Show();
                 return;
             }
 

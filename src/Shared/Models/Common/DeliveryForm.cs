@@ -13,6 +13,7 @@ namespace Shared.Models.Common
     public class DeliveryFormResponse
     {
         public bool Status { get; set; }
+        public string Message { get; set; }
     }
 
     public class DeliveryForm
@@ -51,7 +52,7 @@ namespace Shared.Models.Common
         public DeliveryFormResponse Send()
         {
             var (result, error) = WSRequestServices.DeliveryRequest(this);
-            return result ?? new DeliveryFormResponse();
+            return result ?? new DeliveryFormResponse { Message = error?.ErrorDescription };
         }
     }
 }
