@@ -90,6 +90,7 @@ namespace RalmeFen.Tests
             Assert.Matches("HeaderType TextView \"Получатель\"\\s+\\S+ TextView \"СибТорг\"[^\\[]+\\[2\\.0\\]\\s+\\S+ TextView \"ООО «СибТорг»\"\\s+"
                 + "\\S+ TextView \"ИНН/КПП: 5403334455/540301001\"\\s+\\S+ TextView \"г. Новосибирск, Красный пр-т, д. 25\"", details);
             Assert.Contains("clipboard: MSK100100003", phone.Do("longtap toolbar"));
+            Assert.Single(Regex.Matches(phone.Do("offline", "online", "longtap toolbar"), "clipboard: MSK100100003"));
         }
 
         [Fact]

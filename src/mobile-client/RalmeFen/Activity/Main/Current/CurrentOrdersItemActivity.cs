@@ -60,6 +60,9 @@ namespace RalmeFen.Activity
             _currencyCode = Intent.GetStringExtra("currencyCode");
 
             SetTitle(_cargo_number);
+            Toolbar.LongClick += (sender, args) => {
+                CopyHelper.Copy(SupportActionBar.Title, this);
+            }; 
 
             _cityA = FindViewById<TextView>(Resource.Id.current_item_adrA_text);
             _cityB = FindViewById<TextView>(Resource.Id.current_item_adrB_text);
@@ -236,9 +239,6 @@ namespace RalmeFen.Activity
                 var requisites = new RequisitesAdapter(this, _order.Customer, _order.Sender, _order.Recipient, _scroll);
                 _requisites.SetAdapter(requisites);
             }
-            Toolbar.LongClick += (sender, args) => {
-                CopyHelper.Copy(SupportActionBar.Title, this);
-            }; 
         }
 
         private int GetPixelFromDips(float pixels)
