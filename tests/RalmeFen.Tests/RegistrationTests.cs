@@ -61,6 +61,7 @@ namespace RalmeFen.Tests
 
             Assert.Contains("toast: Проверочный код введен неправильно", phone.Do("tap btnConfrim"));
             Assert.Contains("toast: Неверный код подтверждения", phone.Do("type txtParamConfirm 12", "tap btnConfrim"));
+            Assert.Contains("toast: Ошибка проверочный код неверен", phone.Do("offline", "tap btnConfrim", "online"));
             Assert.Contains("toast: Новый код отправлен на номер +79037654321", phone.Do("tap appCompatTextView24"));
             var code = api.WaitFor("sms to +79037654321").Split(' ')[^1];
             Assert.NotEqual(first, code);

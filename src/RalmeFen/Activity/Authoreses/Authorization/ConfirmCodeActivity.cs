@@ -156,7 +156,7 @@ namespace RalmeFen.Activity
 
                 RunOnUiThread( () =>
                                {
-                                   if ( result.Response.Status && result.Error == null && result.Response.Validate == null )
+                                   if ( result.Response != null && result.Response.Status && result.Error == null && result.Response.Validate == null )
                                    {
                                        Toast.MakeText( this, "Регистрация подтверждена успешно", ToastLength.Short ).Show();
                                        Intent intent = new Intent( this, typeof( LoginActivity ) );
@@ -167,7 +167,7 @@ namespace RalmeFen.Activity
 
                                    if ( result.Error == null )
                                    {
-                                       if ( result.Response.Validate?.Count > 0 )
+                                       if ( result.Response?.Validate?.Count > 0 )
                                        {
                                            string message = result.Response.Validate.Keys.Aggregate( string.Empty,
                                                                                                      ( current1, validKey )
