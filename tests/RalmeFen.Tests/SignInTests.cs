@@ -82,6 +82,7 @@ namespace RalmeFen.Tests
                 var guid = api.WaitFor("push registration ").Split(' ')[2];
                 Assert.Contains("activity: LoginActivity", phone.Do("home", "menu nav_log_out"));
                 Assert.Matches(@"[ (]1\)?$", api.WaitFor("push unregister " + guid));
+                Assert.DoesNotContain("toast:", phone.Do("offline", "online"));
             }
             using var again = new Phone(api, home);
             Assert.Contains("activity: LoginActivity", again.Started);

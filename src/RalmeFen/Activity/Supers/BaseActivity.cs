@@ -52,6 +52,12 @@ namespace RalmeFen.Activity.Supers
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
         }
 
+        protected override void OnDestroy()
+        {
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            base.OnDestroy();
+        }
+
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             var access = e.NetworkAccess;
