@@ -139,6 +139,7 @@ namespace RalmeFen.Activity.Supers
             {
                 if (!IsFinishing)
                 {
+                    _progressDialog?.Dismiss();
                     _progressDialog = ProgressDialog.Show(this, "Пожалуйста, подождите...", "Загрузка данных", true);
                 }
             });
