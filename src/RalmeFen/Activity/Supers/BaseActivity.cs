@@ -216,8 +216,8 @@ namespace RalmeFen.Activity.Supers
             if (error?.ErrorDescription != null)
             {
                 Toast = Android.Widget.Toast.MakeText(this, error.ErrorDescription, ToastLength.Long);
+                Toast.Show();
             }
-            Toast?.Show();
         }
 
         protected void SetTitle(string title)
