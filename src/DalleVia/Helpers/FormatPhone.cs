@@ -20,7 +20,9 @@ namespace DalleVia.Helpers
         {
             if (_phone == null) return string.Empty;
             PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
-            PhoneNumber numberProto = phoneUtil.Parse(_phone, "RU");
+            PhoneNumber numberProto;
+            try { numberProto = phoneUtil.Parse(_phone, "RU"); }
+            catch (NumberParseException) { return _phone; }
             string nationalFormat = phoneUtil.Format(numberProto, PhoneNumberFormat.INTERNATIONAL);
            
             return nationalFormat;
