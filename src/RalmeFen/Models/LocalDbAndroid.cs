@@ -190,6 +190,15 @@ namespace RalmeFen.Models
 
             try
             {
+                database.CreateTable<CurrentCompany>();
+            }
+            catch (Exception e)
+            {
+
+            }
+
+            try
+            {
                 if (database.GetTableInfo("RegionsModel").Count == 0)
                 {
                     database.CreateTable<TerminalModel>();
