@@ -95,7 +95,7 @@ namespace RalmeFen.Activity
       _smsCheck.Visibility = ViewStates.Gone;
     }
 
-    private void OnApplyBtnClick(object sender, System.EventArgs e)
+    private async void OnApplyBtnClick(object sender, System.EventArgs e)
     {
       if (_notices is null)
       {
@@ -113,7 +113,7 @@ namespace RalmeFen.Activity
         return;
       }
 
-      var (_, err) = WSRequestServices.SetNotices(_notices, debitor.DebitorId);
+      var (_, err) = await System.Threading.Tasks.Task.Run(() => WSRequestServices.SetNotices(_notices, debitor.DebitorId));
       if (err != null)
       {
         TryShowError(err);
