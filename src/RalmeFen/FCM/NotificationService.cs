@@ -47,7 +47,7 @@ namespace RalmeFen.FCM
                     { "token2", token2 ?? "" }
                 });
 
-                await Task.Run(() =>
+                return await Task.Run(() =>
                {
                    try
                    {
