@@ -178,7 +178,8 @@ namespace DalleVia.Models
                     database.Update(item);
                     return item.Id;
                 } else {
-                    return database.Insert(item);
+                    database.Insert(item);
+                    return item.Id;
                 } 
             }
         }
@@ -204,7 +205,8 @@ namespace DalleVia.Models
                     database.Update(item);
                     return item.Id;
                 } else {
-                    return database.Insert(item);
+                    database.Insert(item);
+                    return item.Id;
                 } 
             }
         }

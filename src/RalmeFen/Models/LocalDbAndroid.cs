@@ -269,7 +269,8 @@ namespace RalmeFen.Models
                     return item.Id;
                 }
 
-                return database.Insert(item);
+                database.Insert(item);
+                return item.Id;
             }
         }
 
@@ -283,7 +284,8 @@ namespace RalmeFen.Models
                     return item.Id;
                 }
 
-                return database.Insert(item);
+                database.Insert(item);
+                return item.Id;
             }
         }
 
