@@ -274,14 +274,14 @@ namespace RalmeFen.Activity
             intent.SetData(uri);
             StartActivity(intent);
         }
-        private void Login_btn_Click(object sender, EventArgs e)
+        private async void Login_btn_Click(object sender, EventArgs e)
         {
             string username = "";
             if (Type == RecoveryPasswordActivity.TypeInput.Phone)
             {
                 if(_countrys == null || _countrys.Count == 0)
                 {
-                    System.Threading.Tasks.Task.Run(() => LoadMapCountry(false));
+                    await LoadMapCountry(false);
                     if (_countrys == null || _countrys.Count == 0)
                     {
                         Toast.MakeText(this, "Не удалось определить страну.", ToastLength.Short).Show();
