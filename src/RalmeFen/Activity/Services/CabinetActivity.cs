@@ -76,6 +76,7 @@ namespace RalmeFen.Activity
     {
       _companyName.Text = string.Empty;
       _innKpp.Text = string.Empty;
+      _innKppTitle.Text = string.Empty;
       _phone.Text = string.Empty;
       _actualAddress.Text = string.Empty;
       _legalAddress.Text = string.Empty;
@@ -116,6 +117,7 @@ namespace RalmeFen.Activity
       }
       else
       {
+        _innKppTitle.Text = string.Empty;
         _innKpp.Text = string.Empty;
       }
     }
