@@ -50,6 +50,12 @@ namespace RalmeFen.Activity._test
             }
         }
 
+        protected override void OnDestroy()
+        {
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            base.OnDestroy();
+        }
+
         private void Write(string message)
         {
             _console.Text += "\n";
