@@ -385,6 +385,7 @@ namespace DalleVia.WebService
 				request.Headers.Add("Authorization", "Basic " + encoded);
 				var response =
 				(System.Net.HttpWebResponse)request.GetResponse();
+				response.Close();
 
 				return (encoded, null);
 			}
