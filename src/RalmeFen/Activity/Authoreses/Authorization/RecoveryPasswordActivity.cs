@@ -129,7 +129,7 @@ namespace RalmeFen.Activity
                     _phoneCheckTitle.Enabled = false;
                     _loginCheckTitle.Enabled = true;
                     _txtParamEmail.SetHint( Resource.String.RecoveryPasswordActivity_EmailTips );
-                    _txtParamEmail.InputType = InputTypes.TextVariationEmailAddress;
+                    _txtParamEmail.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
                     break;
                 case Resource.Id.btnSaveNewPasssword:
                     await ResetPassword();
