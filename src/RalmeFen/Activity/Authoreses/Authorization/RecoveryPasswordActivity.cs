@@ -183,10 +183,9 @@ namespace RalmeFen.Activity
                           } }
                         && !String.IsNullOrEmpty( message ) && !String.IsNullOrWhiteSpace( message ) )
                     {
-                        error = result.Response.Message;
                         RunOnUiThread( () =>
                                        {
-                                           Toast = Toast.MakeText( this, error, ToastLength.Long );
+                                           Toast = Toast.MakeText( this, message, ToastLength.Long );
                                            Toast.Show();
                                            OnBackPressed();
                                        } );
@@ -198,7 +197,7 @@ namespace RalmeFen.Activity
                     {
                         if ( result.Response.Validate?.Count > 0 )
                         {
-                            error = result.Response.Validate.Keys.Aggregate( string.Empty,
+                            var validate = result.Response.Validate.Keys.Aggregate( string.Empty,
                                                                              ( current1, validKey )
                                                                                  => result.Response.Validate[ validKey ].Aggregate( current1,
                                                                                                                                     ( current, error1 )
@@ -206,7 +205,7 @@ namespace RalmeFen.Activity
 
                             RunOnUiThread( () =>
                                            {
-                                               Toast = Toast.MakeText( this, error, ToastLength.Long );
+                                               Toast = Toast.MakeText( this, validate, ToastLength.Long );
                                                Toast.Show();
                                            } );
 
