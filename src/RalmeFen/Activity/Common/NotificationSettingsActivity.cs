@@ -138,6 +138,8 @@ namespace RalmeFen.Activity
       _sms.SetTextColor(Color.Rgb(0, 47, 96));
       _email.SetTextColor(Color.Rgb(255, 255, 255));
       _smsCheck.Visibility = ViewStates.Gone;
+      _pushCheck.Visibility = ViewStates.Gone;
+      _push.SetTextColor(Color.Rgb(0, 47, 96));
     }
 
     private void OnSmsClick(object sender, System.EventArgs e)
@@ -157,6 +159,8 @@ namespace RalmeFen.Activity
       _sms.SetTextColor(Color.Rgb(255, 255, 255));
       _email.SetTextColor(Color.Rgb(0, 47, 96));
       _smsCheck.Visibility = ViewStates.Visible;
+      _pushCheck.Visibility = ViewStates.Gone;
+      _push.SetTextColor(Color.Rgb(0, 47, 96));
     }
 
     protected override void LoadAsyncElements()
