@@ -214,12 +214,12 @@ namespace RalmeFen.Activity
       {
         case "email":
           _emailCheck.SetBackgroundColor(ColoringTheme.DalleVia);
-          _email.SetTextColor(ColoringTheme.DalleVia);
+          _email.SetTextColor(Color.Rgb(255, 255, 255));
           break;
 
         case "sms":
           _smsCheck.SetBackgroundColor(ColoringTheme.DalleVia);
-          _sms.SetTextColor(ColoringTheme.DalleVia);
+          _sms.SetTextColor(Color.Rgb(255, 255, 255));
           break;
       }
     }
