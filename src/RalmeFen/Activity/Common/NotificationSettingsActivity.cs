@@ -181,7 +181,7 @@ namespace RalmeFen.Activity
       _notices = notices;
       var (userInfo, errUser) = WSRequestServices.GetUserInfo(debiror.DebitorId);
       _userInfo = userInfo;
-      TryShowError(errUser);
+      TryShowError(err ?? errUser);
     }
 
     protected override void SetDatasAfterLoad()
