@@ -212,6 +212,7 @@ namespace RalmeFen.Activity
 					Country country = _countrys[_indexSelectCountry];
 					RunOnUiThread(() => { ApplyCountry(country); });
 				}
+				TryShowError(error);
 			});
 
 			progressDialog.Dismiss();
