@@ -1,4 +1,5 @@
 using Android.Content;
+using Android.Gms.Extensions;
 using Android.Support.V4.App;
 using Firebase.Iid;
 using Microsoft.AppCenter.Crashes;
@@ -25,7 +26,7 @@ namespace RalmeFen.FCM
             {
                 try
                 {
-                    var tokenResult = await Firebase.FirebaseApp.Instance.GetTokenAsync(true);
+                    var tokenResult = await FirebaseInstanceId.Instance.GetInstanceId().AsAsync<IInstanceIdResult>();
                     firebaseToken = tokenResult?.Token;
                 }
                 catch (Exception e)

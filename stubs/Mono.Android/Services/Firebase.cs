@@ -1,4 +1,4 @@
-// Stand-in for Firebase (FirebaseApp, Firebase.Iid, Firebase.Messaging): a 152-character token kept for the data folder.
+// Stand-in for Firebase (FirebaseApp, Firebase.Iid, Firebase.Messaging) and the Play services Task it answers with: a 152-character token kept for the data folder.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -56,6 +56,8 @@ namespace Firebase.Iid
             }
         }
 
+        public Android.Gms.Tasks.Task GetInstanceId() => new Android.Gms.Tasks.Task(new InstanceIdResult(Token));
+
         public void DeleteInstanceId() => DeviceRenew();
 
         internal static string DeviceRenew()
@@ -73,6 +75,17 @@ namespace Firebase.Iid
             var s = sb.ToString();
             return s.Substring(0, 22) + ":APA91b" + s.Substring(22, 123);
         }
+    }
+
+    public interface IInstanceIdResult
+    {
+        string Token { get; }
+    }
+
+    sealed class InstanceIdResult : Java.Lang.Object, IInstanceIdResult
+    {
+        internal InstanceIdResult(string token) { Token = token; }
+        public string Token { get; }
     }
 
     public class FirebaseInstanceIdService : Android.App.Service
@@ -104,5 +117,23 @@ namespace Firebase.Messaging
     public class FirebaseMessagingService : Android.App.Service
     {
         public virtual void OnMessageReceived(RemoteMessage message) { }
+    }
+}
+
+namespace Android.Gms.Tasks
+{
+    public class Task : Java.Lang.Object
+    {
+        internal Task(Java.Lang.Object result) { Result = result; }
+        public Java.Lang.Object Result { get; }
+    }
+}
+
+namespace Android.Gms.Extensions
+{
+    public static class TasksExtensions
+    {
+        public static System.Threading.Tasks.Task<TResult> AsAsync<TResult>(this Android.Gms.Tasks.Task task) where TResult : class
+            => System.Threading.Tasks.Task.FromResult(task.Result as TResult);
     }
 }
