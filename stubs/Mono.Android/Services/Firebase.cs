@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using Android.Content;
 
 namespace Firebase
@@ -20,19 +19,9 @@ namespace Firebase
         }
     }
 
-    public sealed class GetTokenResult : Java.Lang.Object
-    {
-        internal GetTokenResult(string token) { Token = token; }
-        public string Token { get; }
-    }
-
     public sealed class FirebaseApp : Java.Lang.Object
     {
-        public static FirebaseApp Instance { get; } = new FirebaseApp();
-
         public static FirebaseApp InitializeApp(Context context, FirebaseOptions options, string name) => new FirebaseApp();
-
-        public Task<GetTokenResult> GetTokenAsync(bool forceRefresh) => Task.FromResult(new GetTokenResult(Iid.FirebaseInstanceId.Instance.Token));
     }
 }
 
