@@ -23,11 +23,11 @@ namespace DalleVia.Models
         public static LocalDb Instance { get; }
 
         private string DatabasePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), MyDataBaseName);
-		private SQLiteShared.SQLiteConnection database;
+		private SQLiteConnection database;
 
 	    private LocalDb()
 		{
-			database = new SQLiteShared.SQLiteConnection(DatabasePath, true);
+			database = new SQLiteConnection(DatabasePath, true);
 		    try
 		    {
 		        this.database.CreateTable<LocalUser>();
@@ -519,7 +519,6 @@ namespace DalleVia.Models
     public class LocalUser
     {
         [SQLite.PrimaryKey, SQLite.AutoIncrement]
-        [SQLiteShared.PrimaryKey, SQLiteShared.AutoIncrement]
         public int Id { get; set; }
         public string Login { get; set; }
         public string Name { get; set; }

@@ -8,8 +8,6 @@ namespace Shared.Models
         #region Fields / Properties / Indexers
         [PrimaryKey]
         [AutoIncrement]
-        [SQLiteShared.PrimaryKey]
-        [SQLiteShared.AutoIncrement]
         public int Id { get; set; }
 
         public DateTime DateTime { get; set; }

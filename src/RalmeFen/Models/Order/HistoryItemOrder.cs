@@ -5,7 +5,7 @@ namespace RalmeFen.Models.Order
 {
     public class HistoryItemOrder
     {
-        [PrimaryKey][AutoIncrement][SQLiteShared.PrimaryKey][SQLiteShared.AutoIncrement]
+        [PrimaryKey][AutoIncrement]
         public int Id { get; set; }
         public string Cargo_number { get; set; }
         public string CityFrom { get; set; }

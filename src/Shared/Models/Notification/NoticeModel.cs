@@ -7,8 +7,6 @@ namespace Shared.Models.Notification
         #region Fields / Properties / Indexers
         [PrimaryKey]
         [AutoIncrement]
-        [SQLiteShared.PrimaryKey]
-        [SQLiteShared.AutoIncrement]
         public int Id { get; set; }
 
         public string NoticeJson { get; set; }
