@@ -119,10 +119,10 @@ namespace RalmeFen.Models
 
             try
             {
-                var extededCityJson = (from c in database.GetTableInfo("KladrModel")
+                var extendedCitiesColumn = (from c in database.GetTableInfo("KladrModel")
                                        where c.Name == "ExtendedCitiesJson"
                                        select c).FirstOrDefault();
-                if (extededCityJson == null)
+                if (extendedCitiesColumn == null)
                 {
                     database.DropTable<KladrModel>();
                 }
@@ -152,10 +152,10 @@ namespace RalmeFen.Models
 
             try
             {
-                var saveTime = (from c in database.GetTableInfo("CompaniesModel")
+                var saveTimeColumn = (from c in database.GetTableInfo("CompaniesModel")
                                        where c.Name == "SaveTime"
                                        select c).FirstOrDefault();
-                if (saveTime == null)
+                if (saveTimeColumn == null)
                 {
                     database.DropTable<CompaniesModel>();
                 }
@@ -370,12 +370,12 @@ namespace RalmeFen.Models
             }
         }
 
-        public int SaveItem(CurrentCompany notice)
+        public int SaveItem(CurrentCompany item)
         {
             lock (locker)
             {
                 database.DeleteAll<CurrentCompany>();
-                return database.Insert(notice);
+                return database.Insert(item);
             }
         }
 
