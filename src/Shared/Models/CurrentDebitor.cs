@@ -31,9 +31,9 @@ namespace Shared.Models
             NumberFormatInfo nfi = new NumberFormatInfo();
             nfi.NumberDecimalSeparator = ",";
             nfi.NumberGroupSeparator = " ";
-            string b = Balance.ToString("N", nfi).Replace(",00", "").Replace(".00", "");
-            b += " ₽";
-            return b;
+            string balanceText = Balance.ToString("N", nfi).Replace(",00", "").Replace(".00", "");
+            balanceText += " ₽";
+            return balanceText;
         }
     }
 }
