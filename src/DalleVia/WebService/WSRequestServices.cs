@@ -378,8 +378,8 @@ namespace DalleVia.WebService
 			var isTimeout = false;
 			try
 			{
-				var username = string.Format("{0}:{1}", email, password);
-				var encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes(username));
+				var credentials = string.Format("{0}:{1}", email, password);
+				var encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
 				var url = ConnectionString.GetServerAddress() + "personal/debitor/get-list";
 				var request = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(url);
 				request.Headers.Add("Authorization", "Basic " + encoded);
