@@ -8,7 +8,7 @@ namespace DalleVia.Models.Database
     {
         public static ILocalDb GetDb()
         {
-            return Build.VERSION.SdkInt >= BuildVersionCodes.N ? (ILocalDb)LocalDbAndroid.Instance : LocalDb.Instance;
+            return Build.VERSION.SdkInt >= BuildVersionCodes.N ? LocalDbAndroid.Instance : LocalDb.Instance;
         }
     }
 }
