@@ -228,7 +228,7 @@ namespace DalleVia.WebService
 			StringBuilder formData = new StringBuilder();
 			WSRequestEncode.AddParametr(formData, "city_pickup_code", requestData.From);
 			WSRequestEncode.AddParametr(formData, "city_delivery_code", requestData.To);
-			WSRequestEncode.AddParametr(formData, "declared_price", RoundToThree((decimal)requestData.DeclaredPrice).ToString().Replace(',', '.'));
+			WSRequestEncode.AddParametr(formData, "declared_price", RoundToThree(requestData.DeclaredPrice).ToString().Replace(',', '.'));
 			WSRequestEncode.AddParametr(formData, "volume[0]", requestData.Volume.ToString().Replace(',', '.'));
 			WSRequestEncode.AddParametr(formData, "count_place[0]", requestData.CountPlace.ToString().Replace(',', '.'));
 			WSRequestEncode.AddParametr(formData, "weight[0]", requestData.Weight.ToString());
