@@ -82,11 +82,10 @@ namespace DalleVia.WebService
 		public static (List<Schedule> result, Error error) GetAddressSchedule(bool access, string addressId = null)
 		{
 			var request = new WSHttpClient(access);
-			var result = request.PostDataNew<List<Schedule>>(@"geography/schedule/get-list", new
+			return request.PostDataNew<List<Schedule>>(@"geography/schedule/get-list", new
 			{
 				address_id = addressId
 			});
-			return result;
 		}
 
 		/// <summary>Данные по городам</summary>
@@ -172,8 +171,7 @@ namespace DalleVia.WebService
 			WSRequestEncode.AddParametr(formData, "message", form.Message);
 
 			var instance = new WSHttpClient();
-			var result = instance.PostData<DeliveryFormResponse>(@"order/delivery/request", formData?.ToString(), true);
-			return result;
+			return instance.PostData<DeliveryFormResponse>(@"order/delivery/request", formData?.ToString(), true);
 		}
 		/// <summary>Сохранение инфы об уведомлениях</summary>
 		public static (NoticeResponce result, Error error) SetNotices(List<Notice> notices, int debitorId)
@@ -211,7 +209,7 @@ namespace DalleVia.WebService
 					using (var client = new System.Net.Http.HttpClient())
 					{
 						client.Timeout = new TimeSpan(0, 0, 0, 20);
-						var result = await client.PostAsync(url, null);
+						await client.PostAsync(url, null);
 					}
 				}
 				catch (Exception e)
@@ -267,8 +265,7 @@ namespace DalleVia.WebService
 			WSRequestEncode.AddParametr(formData, "have_doc", requestData.HaveDoc ? "1" : "0");
 
 			var instance = new WSHttpClient(access);
-			var result = instance.PostDataNew<List<CalculateResult>>(@"order/calculate", formData.ToString());
-			return result;
+			return instance.PostDataNew<List<CalculateResult>>(@"order/calculate", formData.ToString());
 		}
 
 		/// <summary>Округляет до трёх цифр после запятой, затем до двух</summary>
