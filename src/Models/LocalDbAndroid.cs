@@ -33,8 +33,7 @@ namespace RalmeFen.Models
                 var sqliteFilename = "Appdatabase1.db3";
                 string documentsPath = Environment.GetFolderPath(
                     Environment.SpecialFolder.Personal);
-                string path = Path.Combine(documentsPath, sqliteFilename);
-                return path;
+                return Path.Combine(documentsPath, sqliteFilename);
             }
         }
 
@@ -537,8 +536,7 @@ namespace RalmeFen.Models
             {
                 try
                 {
-                    var result = database.Table<CompaniesModel>().FirstOrDefault();
-                    return result;
+                    return database.Table<CompaniesModel>().FirstOrDefault();
                 }
                 catch (Exception e)
                 {
@@ -553,8 +551,7 @@ namespace RalmeFen.Models
             {
                 try
                 {
-                    var result = database.Table<TerminalModel>().FirstOrDefault();
-                    return result;
+                    return database.Table<TerminalModel>().FirstOrDefault();
                 }
                 catch (Exception e)
                 {
@@ -585,8 +582,7 @@ namespace RalmeFen.Models
             {
                 try
                 {
-                    var result = database.Table<DebitorsModel>().FirstOrDefault();
-                    return result;
+                    return database.Table<DebitorsModel>().FirstOrDefault();
                 }
                 catch (Exception e)
                 {
