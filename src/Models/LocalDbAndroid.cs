@@ -40,7 +40,7 @@ namespace RalmeFen.Models
         private LocalDbAndroid()
         {
 
-            database = new SQLiteConnection(this.DatabasePath, true);
+            database = new SQLiteConnection(DatabasePath, true);
             try
             {
                 if (database.GetTableInfo("LocalUser").Count == 0)
