@@ -302,15 +302,15 @@ namespace RalmeFen.Activity
         private void Login(string username, string password)
         {
             Toast?.Cancel();
-            string message1 = Type == RecoveryPasswordActivity.TypeInput.Email ? "Введите логин" : "Введите телефон";
+            string enterUsernameMessage = Type == RecoveryPasswordActivity.TypeInput.Email ? "Введите логин" : "Введите телефон";
             string message = null;
             if (string.IsNullOrEmpty(username) && string.IsNullOrEmpty(password))
             {
-                message = message1+ " и пароль";
+                message = enterUsernameMessage+ " и пароль";
             }
             else if (string.IsNullOrEmpty(username))
             {
-                message = message1;
+                message = enterUsernameMessage;
             }
             else if (string.IsNullOrEmpty(password))
             {
