@@ -332,8 +332,7 @@ namespace RalmeFen.Activity
                 string errorMessage = null;
                 try
                 {
-                    LocalUser client = null;  
-                        client = WebService.Services.Login(username, password);              
+                    LocalUser client = WebService.Services.Login(username, password);
                    
                     if (client != null)
                     {
