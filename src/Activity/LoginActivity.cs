@@ -438,7 +438,7 @@ namespace RalmeFen.Activity
             }
 
             _mBottomSheetDialog = new BottomSheetDialog(this);
-            View sheetView = this.LayoutInflater.Inflate(Resource.Layout.select_city, null);
+            View sheetView = LayoutInflater.Inflate(Resource.Layout.select_city, null);
             
             _numberPicker = sheetView.FindViewById<NumberPicker>(Resource.Id.np_city);
 
