@@ -123,10 +123,10 @@ namespace RalmeFen.Activity
 
                 if (user != null)
                 {
-                    var dbt = Shared.Helpers.DebitorsHelper.GetDebitors();
+                    var debitors = Shared.Helpers.DebitorsHelper.GetDebitors();
                     LocalDb.SaveItem(new DebitorsModel
                     {
-                        ListAsJsonString = JsonConvert.SerializeObject(dbt),
+                        ListAsJsonString = JsonConvert.SerializeObject(debitors),
                         SaveTime = DateTime.Now
                     });
                 }
@@ -164,13 +164,13 @@ namespace RalmeFen.Activity
                 return;
             }
 
-            var channelNav = new NotificationChannel(CHANNEL_ID, "Уведомления для Example Cargo", NotificationImportance.Max)
+            var channel = new NotificationChannel(CHANNEL_ID, "Уведомления для Example Cargo", NotificationImportance.Max)
             {
                 Description = "Firebase Cloud Messages appear in this channel"
             };
 
             var notificationManager = (NotificationManager)GetSystemService(Android.Content.Context.NotificationService);
-            notificationManager.CreateNotificationChannel(channelNav);
+            notificationManager.CreateNotificationChannel(channel);
         }
     }
 }
