@@ -26,9 +26,9 @@ namespace RalmeFen.Holders
             itemView.SetOnClickListener(this);
         }
 
-        public void Bind(Context context, CityWithRegion city, CityWithRegion defaultValues, Action<CityWithRegion> selectCity)
+        public void Bind(Context context, CityWithRegion city, CityWithRegion selectedCity, Action<CityWithRegion> selectCity)
         {
-            if (defaultValues != null && defaultValues.Code.Equals(city.Code))
+            if (selectedCity != null && selectedCity.Code.Equals(city.Code))
             {
                 _selectorImg.SetImageResource(Resource.Drawable.ic_done_24px);
             }
