@@ -119,7 +119,7 @@ namespace RalmeFen.Activity
                         {
                             string message = result.Response.Validate.Keys.Aggregate(
                                 string.Empty,
-                                ( current1, validKey ) => result.Response.Validate[ validKey ].Aggregate( current1, ( current, error ) => current + error + " " ) );
+                                ( errorsText, validKey ) => result.Response.Validate[ validKey ].Aggregate( errorsText, ( text, validError ) => text + validError + " " ) );
 
                             RunOnUiThread( () =>
                             {
@@ -170,8 +170,8 @@ namespace RalmeFen.Activity
                                        if ( result.Response?.Validate?.Count > 0 )
                                        {
                                            string message = result.Response.Validate.Keys.Aggregate( string.Empty,
-                                                                                                     ( current1, validKey )
-                                                                                                         => result.Response.Validate[ validKey ].Aggregate( current1, ( current, error ) => current + error + " " ) );
+                                                                                                     ( errorsText, validKey )
+                                                                                                         => result.Response.Validate[ validKey ].Aggregate( errorsText, ( text, validError ) => text + validError + " " ) );
 
                                            RunOnUiThread( () =>
                                                           {

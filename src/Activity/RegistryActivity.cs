@@ -350,8 +350,8 @@ namespace RalmeFen.Activity
 						{
 							if (result.Validate?.Count > 0)
 							{
-								string message = result.Validate.Keys.Aggregate(string.Empty, (current1, validKey) =>
-									result.Validate[validKey].Aggregate(current1, (current, error1) => current + error1 + "\n"));
+								string message = result.Validate.Keys.Aggregate(string.Empty, (errorsText, validKey) =>
+									result.Validate[validKey].Aggregate(errorsText, (text, validError) => text + validError + "\n"));
 								RunOnUiThread(() =>
 								{
 									Toast = Toast.MakeText(this, message, ToastLength.Long);
