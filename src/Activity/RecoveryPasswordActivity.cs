@@ -198,10 +198,10 @@ namespace RalmeFen.Activity
                         if ( result.Response.Validate?.Count > 0 )
                         {
                             var validate = result.Response.Validate.Keys.Aggregate( string.Empty,
-                                                                             ( current1, validKey )
-                                                                                 => result.Response.Validate[ validKey ].Aggregate( current1,
-                                                                                                                                    ( current, error1 )
-                                                                                                                                        => current + error1 + " " ) );
+                                                                             ( errorsText, validKey )
+                                                                                 => result.Response.Validate[ validKey ].Aggregate( errorsText,
+                                                                                                                                    ( text, validError )
+                                                                                                                                        => text + validError + " " ) );
 
                             RunOnUiThread( () =>
                                            {
