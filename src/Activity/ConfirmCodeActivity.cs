@@ -20,7 +20,7 @@ namespace RalmeFen.Activity
     public class ConfirmCodeActivity : ReturnActivity, View.IOnClickListener
     {
         private AppCompatTextView _sendNewCode;
-        private AppCompatButton _btn;
+        private AppCompatButton _confirmButton;
         private int             _clientId;
         private int             _debitorId;
         private InputWithCleverKeyboard _txtParam;
@@ -41,13 +41,13 @@ namespace RalmeFen.Activity
         {
             _sendNewCode = FindViewById< AppCompatTextView >( Resource.Id.appCompatTextView24 );
             _txtParam = FindViewById< InputWithCleverKeyboard >( Resource.Id.txtParamConfirm );
-            _btn = FindViewById< AppCompatButton >( Resource.Id.btnConfrim );
+            _confirmButton = FindViewById< AppCompatButton >( Resource.Id.btnConfrim );
         }
 
         private void InitListener()
         {
             _sendNewCode.SetOnClickListener( this );
-            _btn.SetOnClickListener( this );
+            _confirmButton.SetOnClickListener( this );
         }
 
         private void InitData()
