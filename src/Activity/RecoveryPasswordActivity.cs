@@ -25,7 +25,7 @@ namespace RalmeFen.Activity
     {
         private AppCompatRadioButton _phoneCheck;
         private AppCompatRadioButton _loginCheck;
-        private AppCompatButton _btn;
+        private AppCompatButton _resetButton;
         private AppCompatTextView _phoneCheckTitle;
         private AppCompatTextView _loginCheckTitle;
         private LinearLayout _loginBlock;
@@ -68,7 +68,7 @@ namespace RalmeFen.Activity
             _loginCheckTitle = FindViewById< AppCompatTextView >( Resource.Id.checkRecoveryLoginClientTitle );
             _txtParamEmail = FindViewById< InputWithCleverKeyboard >( Resource.Id.txtLoginRecovery );
             _txtParamPhone = FindViewById< EditText >( Resource.Id.txtPhoneRecovery );
-            _btn = FindViewById< AppCompatButton >( Resource.Id.btnSaveNewPasssword );
+            _resetButton = FindViewById< AppCompatButton >( Resource.Id.btnSaveNewPasssword );
             _loginBlock = FindViewById< LinearLayout >( Resource.Id.linearLayout19 );
             _phoneBlock = FindViewById< LinearLayout >( Resource.Id.linearLayout20 );
             _phoneContainer = FindViewById< RelativeLayout >( Resource.Id.phoneContainer );
@@ -83,7 +83,7 @@ namespace RalmeFen.Activity
             _loginCheck.SetOnClickListener( this  );
             _phoneBlock.SetOnClickListener( this ) ;
             _loginBlock.SetOnClickListener( this ) ;
-            _btn.SetOnClickListener( this );
+            _resetButton.SetOnClickListener( this );
             _phoneCodeSelect.SetOnClickListener( this );
         }
 
