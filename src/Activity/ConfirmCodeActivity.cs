@@ -69,8 +69,7 @@ namespace RalmeFen.Activity
 
         public async void OnClick( View v )
         {
-            int id = v.Id;
-            switch ( id )
+            switch ( v.Id )
             {
                 case Resource.Id.btnConfrim:
                     await SendConfirmCode();
