@@ -102,8 +102,7 @@ namespace RalmeFen.Activity
 
         public async void OnClick( View v )
         {
-            int id = v.Id;
-            switch (id)
+            switch (v.Id)
             {
                 case Resource.Id.checkRecoveryPhoneClient:
                 case Resource.Id.linearLayout20:
