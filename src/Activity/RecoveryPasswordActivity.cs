@@ -277,7 +277,7 @@ namespace RalmeFen.Activity
             if ( _countrys == null || _countrys.Count == 0 )
                 return;
             _mBottomSheetDialog = new BottomSheetDialog( this );
-            View view = this.LayoutInflater.Inflate( Resource.Layout.CountrySelect, null );
+            View view = LayoutInflater.Inflate( Resource.Layout.CountrySelect, null );
             _numberPicker = view.FindViewById< NumberPicker >( Resource.Id.picker );
             AppCompatTextView btnClose = view.FindViewById< AppCompatTextView >( Resource.Id.btn_close );
             List< String > names = _countrys.Select( c => c.Name ).ToList();
