@@ -620,7 +620,7 @@ namespace RalmeFen.Activity
 		{
 			InputMethodManager inputManager = (InputMethodManager) activity.GetSystemService(InputMethodService);
 			View currentFocusedView = activity.CurrentFocus ?? new View(activity);
-			inputManager.HideSoftInputFromWindow(currentFocusedView.WindowToken, 0);
+			inputManager.HideSoftInputFromWindow(currentFocusedView.WindowToken, HideSoftInputFlags.None);
 		}
 		
 		public override void OnBackPressed()
