@@ -237,7 +237,7 @@ namespace RalmeFen.Activity
         {
             InputMethodManager imm = ( InputMethodManager ) activity.GetSystemService( Context.InputMethodService );
             View view = activity.CurrentFocus ?? new View( activity );
-            imm.HideSoftInputFromWindow( view.WindowToken, 0 );
+            imm.HideSoftInputFromWindow( view.WindowToken, HideSoftInputFlags.None );
         }
 
         public override void OnBackPressed()
