@@ -17,8 +17,7 @@ namespace DalleVia.Helpers
         public static LocalUser GetCurrentUser()
         {
             var currentDb = CommonDb.GetDb();
-            var localUser = currentDb.GetItem();
-            return localUser;
+            return currentDb.GetItem();
         }
 
         public static string GetCurrentToken()
@@ -55,7 +54,7 @@ namespace DalleVia.Helpers
             var pushId = db.GetItemPush()?.PushId;
             if (!string.IsNullOrEmpty(pushId))
             {
-                var unregistr = WSRequestServices.UnregistrPushes(Shared.DalleViaContext.DeviceId, device, pushId);
+                WSRequestServices.UnregistrPushes(Shared.DalleViaContext.DeviceId, device, pushId);
             }
         }
 
