@@ -23,9 +23,7 @@ namespace DalleVia.Helpers
             PhoneNumber numberProto;
             try { numberProto = phoneUtil.Parse(_phone, "RU"); }
             catch (NumberParseException) { return _phone; }
-            string nationalFormat = phoneUtil.Format(numberProto, PhoneNumberFormat.INTERNATIONAL);
-           
-            return nationalFormat;
+            return phoneUtil.Format(numberProto, PhoneNumberFormat.INTERNATIONAL);
         }
     
 	}
