@@ -12,7 +12,7 @@ namespace DalleVia.Helpers
 
         public FormatPhone(string phone)
         {
-            this._phone = phone;
+            _phone = phone;
         }
 
 
