@@ -71,7 +71,7 @@ namespace Shared.WSSettings
         public static string ProfileCompany => "КОМПАНИЯ";
         public static string ProfileEmail => "EMAIL";
         public static string ProfileNumber => "ТЕЛЕФОН";
-        public static string ProfileLoyalAddress => "ЮРИДИЧЕСКИЙ АДРЕС";
+        public static string ProfileLegalAddress => "ЮРИДИЧЕСКИЙ АДРЕС";
         public static string ProfileFacticalAddress => "ФАКТИЧЕСКИЙ АДРЕС";
         public static string NotificationEmail => "e-mail";
         public static string NotificationSms => "sms";
@@ -118,8 +118,8 @@ namespace Shared.WSSettings
         public static string EnterInnHint = "Введите ИНН";
         public static string EnterInnIpHint = "Введите ИНН";
         public static string EnterBinHint = "Введите БИН";
-        public static string Enter = "Введите КПП";
-        public static string SelectUin = "Введите УНП";
+        public static string EnterKppHint = "Введите КПП";
+        public static string EnterUinHint = "Введите УНП";
         public static string EnterCityHint = "Выберите город";
         public static string PhisNameHint = "Введите полное имя";
         public static string EnterIinHint = "Введите ИИН";
