@@ -423,8 +423,8 @@ namespace RalmeFen.Activity
                 }
 
                 ServicesModel save_services = LocalDb.GetSaveServices();
-                var isInsZ_r = double.TryParse(_cargoParameters.Value, out var isInsZ);
-                if (isInsZ_r && isInsZ >= 10000)
+                var hasDeclaredValue = double.TryParse(_cargoParameters.Value, out var declaredValue);
+                if (hasDeclaredValue && declaredValue >= 10000)
                 {
                     if (save_services == null || save_services.InsuranceCompanyName?.ToLower() == "страховая компания")
                     {
@@ -498,11 +498,11 @@ namespace RalmeFen.Activity
             _parseServices = null;
             _parameters.Text = $"Объем, вес, объявленная стоимость";
             _haveDocs.Checked = false;
-            var p = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
-            var e = p.Edit();
-            e.PutString("cargoType", "");
-            e.PutString("cargoTypeName", "");
-            e.Commit();
+            var preferences = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
+            var editor = preferences.Edit();
+            editor.PutString("cargoType", "");
+            editor.PutString("cargoTypeName", "");
+            editor.Commit();
             InvalidateOptionsMenu();
         }
 
