@@ -531,7 +531,7 @@ namespace RalmeFen.Activity
 
         private void SetError(EditText editText)
         {
-            SetStyleForTextForAutoComplete(editText, (int)Color.Red);
+            SetStyleForTextForAutoComplete(editText, Color.Red);
         }
 
         private void SetStyleForTextForAutoComplete(EditText editText, int color)
@@ -545,7 +545,7 @@ namespace RalmeFen.Activity
         {
             editText.FocusWithoutKeyboard = true;
             editText.FocusableInTouchMode = false;
-            SetStyleForTextForAutoComplete(editText, (int)Color.Gray);
+            SetStyleForTextForAutoComplete(editText, Color.Gray);
             editText.FocusableInTouchMode = true;
             editText.RequestFocus();
             editText.FocusWithoutKeyboard = false;
