@@ -428,8 +428,7 @@ namespace RalmeFen.Activity
                 {
                     if (save_services == null || save_services.InsuranceCompanyName?.ToLower() == "страховая компания")
                     {
-                        var toast = Toast.MakeText(this, "Выберите страхового агента", ToastLength.Long);
-                        toast.Show();
+                        Toast.MakeText(this, "Выберите страхового агента", ToastLength.Long).Show();
                         return;
                     }
                 }
