@@ -154,7 +154,7 @@ namespace RalmeFen.Activity
                 catch (Exception e)
                 {
                     Toast.MakeText(this, "Некоторые поля заполнены неправильно", ToastLength.Short).Show();
-                    this.Finish(); }
+                    Finish(); }
             }
 
 
