@@ -92,9 +92,9 @@ namespace RalmeFen.Activity
 
 
             _amount = FindViewById<InputWithCleverKeyboard>(Resource.Id.calculator_cargo_param_cargoInput);
-            _amount.TextChanged += (async, args) =>
+            _amount.TextChanged += (sender, args) =>
             {
-                AmountOnTextChanged(async, args);               // событие в изменение объема
+                AmountOnTextChanged(sender, args);               // событие в изменение объема
             };
 
             _weigth = FindViewById<InputWithCleverKeyboard>(Resource.Id.calculator_cargo_param_weightInput);
@@ -148,8 +148,8 @@ namespace RalmeFen.Activity
 
             _typeTextView = FindViewById<TextView>(Resource.Id.calculator_cargo_param_typeText);
             
-            var _storage = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
-            _cargoTypeName = _storage.GetString("cargoTypeName", "").Trim();
+            var storage = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
+            _cargoTypeName = storage.GetString("cargoTypeName", "").Trim();
 
 
             if (!string.IsNullOrEmpty(_cargoTypeName))
@@ -192,7 +192,7 @@ namespace RalmeFen.Activity
                 /* Заголовок диалога */
                 .SetTitle("Выберите тип груза")
                 .SetCancelable(true)
-                .SetItems(types, (Object, args) =>
+                .SetItems(types, (sender, args) =>
                 {
                     string type = types[args.Which];
                     _typeTextView.Text = "Тип груза : " + type;
@@ -218,11 +218,11 @@ namespace RalmeFen.Activity
             _insuranceCompanies = answer;
         }
 
-        private void AmountOnTextChanged(object o, TextChangedEventArgs textChangedEventArgs)
+        private void AmountOnTextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
         {
             SetVisibleClearBtn(_amountImageButton, string.IsNullOrEmpty(_amount.Text));
 
-            if (o is InputWithCleverKeyboard input && input.IsFocus)
+            if (sender is InputWithCleverKeyboard input && input.IsFocus)
             {
                 if (string.IsNullOrEmpty(input.Text))
                 {
@@ -237,10 +237,10 @@ namespace RalmeFen.Activity
                         provider: new System.Globalization.CultureInfo("ru-RU"),
                         result: out var volume))
                 {
-                    var volItem = Math.Pow((double) volume, 1d / 3) * 100;
-                    _heigth.Text = volItem.ToString("F").Replace(",",".");
-                    _width.Text = volItem.ToString("F").Replace(",", ".");
-                    _length.Text = volItem.ToString("F").Replace(",", ".");
+                    var sideLength = Math.Pow((double) volume, 1d / 3) * 100;
+                    _heigth.Text = sideLength.ToString("F").Replace(",",".");
+                    _width.Text = sideLength.ToString("F").Replace(",", ".");
+                    _length.Text = sideLength.ToString("F").Replace(",", ".");
                 }
             }
         }
@@ -259,9 +259,9 @@ namespace RalmeFen.Activity
                     var length = decimal.Parse(_length.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     var widht = decimal.Parse(_width.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     var heigth = decimal.Parse(_heigth.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                    var count = new List<decimal>() {length, widht, heigth}.Aggregate(decimal.One, (i, arg2) => i * arg2);
+                    var volume = new List<decimal>() {length, widht, heigth}.Aggregate(decimal.One, (product, dimension) => product * dimension);
                 
-                    _amount.Text = (count / new decimal(1000000)).ToString(System.Globalization.CultureInfo.InvariantCulture).Replace(".", ",");
+                    _amount.Text = (volume / new decimal(1000000)).ToString(System.Globalization.CultureInfo.InvariantCulture).Replace(".", ",");
                 }
                 else
                 {
@@ -273,9 +273,9 @@ namespace RalmeFen.Activity
             }
         }
 
-        private void SetVisibleClearBtn(ImageButton imageButton, bool option)
+        private void SetVisibleClearBtn(ImageButton imageButton, bool hide)
         {
-            imageButton.Visibility = option ? ViewStates.Gone : ViewStates.Visible;
+            imageButton.Visibility = hide ? ViewStates.Gone : ViewStates.Visible;
         }
 
         private void OnApplyBtnClick(object sender, EventArgs e)
@@ -306,11 +306,11 @@ namespace RalmeFen.Activity
                     Quantity = _quantity.Text,
                     Value = _value.Text
                 };
-                ISharedPreferences _storage = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
-                ISharedPreferencesEditor _editor = _storage.Edit();
-                _editor.PutString("cargoType", this._type.Code);
-                _editor.PutString("cargoTypeName", this._type.Name);
-                _editor.Commit();
+                ISharedPreferences storage = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
+                ISharedPreferencesEditor editor = storage.Edit();
+                editor.PutString("cargoType", this._type.Code);
+                editor.PutString("cargoTypeName", this._type.Name);
+                editor.Commit();
 
                 LocalDb.SaveItem(_parameters);
                 Intent intent = new Intent(this, typeof(CalculatorActivity));
@@ -326,20 +326,20 @@ namespace RalmeFen.Activity
 
         private void SetError()
         {
-            var errors = DecimalDictionary;
+            var errors = DecimalFields;
             errors.ForEach(w =>
             {
                 if (!decimal.TryParse(w.Number.Replace(".", ","), out _))
                     w.IsError = true;
             });
 
-            var errors2 = IntDictionary;
-            errors2.ForEach(w =>
+            var intErrors = IntFields;
+            intErrors.ForEach(w =>
             {
                 if (!int.TryParse(w.Number.Replace(".", ","), out _))
                     w.IsError = true;
             });
-            errors.AddRange(errors2);
+            errors.AddRange(intErrors);
 
             if (errors.Any(w => w.IsError))
             {
@@ -351,12 +351,12 @@ namespace RalmeFen.Activity
                 Toast.MakeText(this, $"Поле Тип груза не заполнено", ToastLength.Short).Show();
             }
 
-            errors.Where(w => w.IsError).ToList().ForEach(w => w.Label.SetError());
+            errors.Where(w => w.IsError).ToList().ForEach(w => w.Input.SetError());
             if (_type == null)
                 _typeTextView.SetTextColor(Color.Red);
         }
 
-        private List<Errors> DecimalDictionary
+        private List<Errors> DecimalFields
         {
             get
             {
@@ -372,7 +372,7 @@ namespace RalmeFen.Activity
             }
         }
 
-        private List<Errors> IntDictionary
+        private List<Errors> IntFields
         {
             get
             {
@@ -392,7 +392,7 @@ namespace RalmeFen.Activity
             public string Number { get; }
             public string Message { get; }
 
-            public InputWithCleverKeyboard Label { get; }
+            public InputWithCleverKeyboard Input { get; }
 
             public bool IsError { get; set; }
 
@@ -400,7 +400,7 @@ namespace RalmeFen.Activity
             {
                 Number = numer;
                 Message = message;
-                Label = input;
+                Input = input;
                 IsError = isError;
             }
         }
