@@ -308,14 +308,14 @@ namespace RalmeFen.Activity
                 };
                 ISharedPreferences storage = Android.App.Application.Context.GetSharedPreferences("CargoType", FileCreationMode.Private);
                 ISharedPreferencesEditor editor = storage.Edit();
-                editor.PutString("cargoType", this._type.Code);
-                editor.PutString("cargoTypeName", this._type.Name);
+                editor.PutString("cargoType", _type.Code);
+                editor.PutString("cargoTypeName", _type.Name);
                 editor.Commit();
 
                 LocalDb.SaveItem(_parameters);
                 Intent intent = new Intent(this, typeof(CalculatorActivity));
                 intent.SetFlags(ActivityFlags.ClearTop);
-                this.StartActivity(intent);
+                StartActivity(intent);
                 KeyboardHelper.HideKeyboard(this);
             }
             catch(Exception exception)
