@@ -360,15 +360,13 @@ namespace RalmeFen.Activity
         {
             get
             {
-                var result = new List<Errors>
+                return new List<Errors>
                 {
                     new Errors(_length.Text,"Длина", _length, false),
                     new Errors(_width.Text,"Ширина", _width, false),
                     new Errors(_heigth.Text,"Высота", _heigth, false),
                     new Errors(_amount.Text,"Объем", _amount, false)
                 };
-
-                return result;
             }
         }
 
@@ -376,14 +374,12 @@ namespace RalmeFen.Activity
         {
             get
             {
-                var result = new List<Errors>
+                return new List<Errors>
                 {
                     new Errors(_weigth.Text,"Вес", _weigth, false),
                     new Errors(_quantity.Text,"Количество грузомест", _quantity, false),
                     new Errors(_value.Text,"Объявленная стоимость", _value, false)
                 };
-
-                return result;
             }
         }
 
