@@ -79,7 +79,7 @@ namespace RalmeFen.Activity
         private void HideKeyboard(View view)
         {
             InputMethodManager inputMethodManager = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
-            inputMethodManager.HideSoftInputFromWindow(view.WindowToken,0);
+            inputMethodManager.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
         }
     }
 }

@@ -68,7 +68,7 @@ namespace RalmeFen.Activity
 		public void HideKeyboard(View view)
 		{
 			InputMethodManager inputMethodManager = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
-			inputMethodManager.HideSoftInputFromWindow(view.WindowToken,0);
+			inputMethodManager.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
         }
 
         public void SetError()
