@@ -61,28 +61,28 @@ namespace RalmeFen.Adapters
 
         public ServicesModel GetSaveService()
         {
-            List<Shared.Models.Common.Service> temp = new List<Shared.Models.Common.Service>();
+            List<Shared.Models.Common.Service> services = new List<Shared.Models.Common.Service>();
             if (_saveServices == null || !_saveServices.Any())
             {
-                temp.AddRange(Enumerable.Select(_switches, (t, i) => new Shared.Models.Common.Service
+                services.AddRange(Enumerable.Select(_switches, (isChecked, i) => new Shared.Models.Common.Service
                 {
                     Name = _services[i].Name,
                     Code = _services[i].Code,
-                    Checked = t
+                    Checked = isChecked
                 }));
             }
             else
             {
                 
-                temp.AddRange(Enumerable.Select(_switches, (t, i) => new Shared.Models.Common.Service
+                services.AddRange(Enumerable.Select(_switches, (isChecked, i) => new Shared.Models.Common.Service
                 {
                     Name = _services[i].Name,
                     Code = _services[i].Code,
-                    Checked = t
+                    Checked = isChecked
                 }));
 
             }
-            return new ServicesModel{OptionsJson = JsonConvert.SerializeObject(temp)};
+            return new ServicesModel{OptionsJson = JsonConvert.SerializeObject(services)};
         }
     }
 }
