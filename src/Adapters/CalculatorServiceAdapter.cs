@@ -52,8 +52,7 @@ namespace RalmeFen.Adapters
             itemSwitch.CheckedChange += null;
             itemSwitch.CheckedChange += delegate(object sender, CompoundButton.CheckedChangeEventArgs args)
             {
-                var num = position;
-                _switches[num] = args.IsChecked;
+                _switches[position] = args.IsChecked;
             };
 
             return convertView;
