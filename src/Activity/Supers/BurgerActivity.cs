@@ -112,7 +112,7 @@ namespace RalmeFen.Activity.Supers
             Coloring.SetBackgroundColor(toolbar, ColoringTheme.DalleVia);
             Coloring.SetBackgroundColor(_frame, ColoringTheme.DalleVia);
 
-            if ((int) Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 ChangeStatusBarColor(Color.ParseColor("#1355A0"));
                 ChangeHeaderImage(Resource.Drawable.header_dallevia);

@@ -79,7 +79,7 @@ namespace RalmeFen.Activity.Supers
             {
                 var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
                 toolbar?.SetBackgroundColor(Color.Rgb(51, 73, 139));
-                if ((int) Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     var window = Window;
                     window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
@@ -90,7 +90,7 @@ namespace RalmeFen.Activity.Supers
             {
                 var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
                 toolbar?.SetBackgroundColor(Color.Rgb(240, 128, 27));
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     var window = Window;
                     window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
