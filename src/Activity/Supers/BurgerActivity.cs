@@ -42,7 +42,7 @@ namespace RalmeFen.Activity.Supers
             {
                 case Android.Resource.Id.Home:
                 {
-                    KeyboardHelper.HideKeyboard((Android.App.Activity)this);
+                    KeyboardHelper.HideKeyboard(this);
                     MDrawerLayout.OpenDrawer((int)GravityFlags.Left);
                     return true;
                 }
