@@ -8,7 +8,7 @@ namespace RalmeFen.Convertors
 
         public static T Cast<T>(this Object obj) where T : class
         {
-            var propertyInfo = ((Object)obj).GetType().GetProperty("Obj");
+            var propertyInfo = obj.GetType().GetProperty("Obj");
             return propertyInfo == null ? null : propertyInfo.GetValue(obj, null) as T;
         }
     }
