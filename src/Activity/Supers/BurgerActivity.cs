@@ -156,9 +156,9 @@ namespace RalmeFen.Activity.Supers
 
         private void OnCreateLeftMenu()
         {
-            var debitors = AuthorizeHelper.GetCurrentUser();
+            var currentUser = AuthorizeHelper.GetCurrentUser();
 
-            if (debitors == null)
+            if (currentUser == null)
             {
                 CreateLeftMenuWithoutUser();
                 return;
@@ -171,9 +171,9 @@ namespace RalmeFen.Activity.Supers
         {
             mLeftDrawer.NavigationItemSelected += (sender, e) =>
             {
-                var view = e.MenuItem;
+                var menuItem = e.MenuItem;
 
-                switch (view.ItemId)
+                switch (menuItem.ItemId)
                 {
                     case Resource.Id.nav_current:
                         var current = new Intent(this, typeof(CurrentOrdersActivity));

@@ -61,14 +61,14 @@ namespace RalmeFen.Activity.Supers
 
         protected bool CheckExternalStoragePermissions()
         {
-            var permissions = GetDeniedExternalStoragePermissions();
-            var hasAnyPermissions = permissions.Length > 0;
-            if (hasAnyPermissions)
+            var deniedPermissions = GetDeniedExternalStoragePermissions();
+            var hasDeniedPermissions = deniedPermissions.Length > 0;
+            if (hasDeniedPermissions)
             {
-                ActivityCompat.RequestPermissions(this, permissions, RequestCode);
+                ActivityCompat.RequestPermissions(this, deniedPermissions, RequestCode);
             }
 
-            return !hasAnyPermissions;
+            return !hasDeniedPermissions;
         }
     }
 }

@@ -39,18 +39,18 @@ namespace RalmeFen.Activity.Supers
 
         public void SetColorToolBar()
         {
-            var res = LocalDb.GetCompanies()?.CompaniesJson;
-            var isInCache = string.IsNullOrEmpty(res);
+            var companiesJson = LocalDb.GetCompanies()?.CompaniesJson;
+            var isInCache = string.IsNullOrEmpty(companiesJson);
 
             if (AuthorizeHelper.GetCurrentUser() == null)
                 return;
 
-            if (string.IsNullOrEmpty(res) || res == "NotInternet" || res == "Incorrect")
+            if (string.IsNullOrEmpty(companiesJson) || companiesJson == "NotInternet" || companiesJson == "Incorrect")
                 return;
 
             try
             {
-                _companies = JsonConvert.DeserializeObject<List<Company>>(res);
+                _companies = JsonConvert.DeserializeObject<List<Company>>(companiesJson);
             }
             catch (Exception e)
             {
@@ -58,24 +58,24 @@ namespace RalmeFen.Activity.Supers
             }
 
             var menuModel = LocalDb.GetMenu();
-            var companyAndBalance = _companies.OrderBy(w => w.Priority).SelectMany(w => w.Balance).ToList();
+            var balances = _companies.OrderBy(w => w.Priority).SelectMany(w => w.Balance).ToList();
 
             Balance first;
 
             if (menuModel != null)
             {
-                first = companyAndBalance.FirstOrDefault(c => c.Name == menuModel.Name) ?? companyAndBalance.FirstOrDefault();
+                first = balances.FirstOrDefault(c => c.Name == menuModel.Name) ?? balances.FirstOrDefault();
             }
             else
             {
-                first = companyAndBalance.FirstOrDefault();
+                first = balances.FirstOrDefault();
             }
 
-            var one = _companies.FirstOrDefault(c => c.Balance.Contains(first));
+            var company = _companies.FirstOrDefault(c => c.Balance.Contains(first));
 
-            CurrentCompany = one;
+            CurrentCompany = company;
 
-            if (one?.Code == "dallevia")
+            if (company?.Code == "dallevia")
             {
                 var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
                 toolbar?.SetBackgroundColor(Color.Rgb(51, 73, 139));
