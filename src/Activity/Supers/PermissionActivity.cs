@@ -52,11 +52,9 @@ namespace RalmeFen.Activity.Supers
                 Manifest.Permission.WriteExternalStorage,
             };
 
-            var deninedPermissions = permissions
+            return permissions
                 .Where(w => ContextCompat.CheckSelfPermission(this, w) != Permission.Granted)
                 .ToArray();
-
-            return deninedPermissions;
         }
 
         protected bool CheckExternalStoragePermissions()

@@ -24,8 +24,7 @@ namespace RalmeFen.Activity.Supers
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            var id = item.ItemId;
-            switch (id)
+            switch (item.ItemId)
             {
                 case Android.Resource.Id.Home:
                     ProgrammingBackButton();
