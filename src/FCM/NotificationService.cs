@@ -52,12 +52,12 @@ namespace RalmeFen.FCM
                {
                    try
                    {
-                       var itemPushModels = localDb.GetItemPush();
-                       var lastPushModel = itemPushModels?.PushId;
+                       var pushIdModel = localDb.GetItemPush();
+                       var lastPushId = pushIdModel?.PushId;
 
-                       if (!string.IsNullOrEmpty(lastPushModel) && lastPushModel != firebaseToken)
+                       if (!string.IsNullOrEmpty(lastPushId) && lastPushId != firebaseToken)
                        {
-                           WSRequestServices.UnregistrPushes(DalleViaContext.DeviceId, 0, lastPushModel);
+                           WSRequestServices.UnregistrPushes(DalleViaContext.DeviceId, 0, lastPushId);
                        }
 
                        localDb.DeleteAllPushIdModel();
