@@ -71,9 +71,9 @@ namespace RalmeFen.Activity._test
             {
                 var result = WSRequestServices.GetServices();
 
-                var res = result.services;
+                var services = result.services;
 
-                if (res == null)
+                if (services == null)
                 {
                     Write("Ответ is null");
                 }
