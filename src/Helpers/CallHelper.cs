@@ -34,14 +34,14 @@ namespace RalmeFen.Helpers
 
             AlertDialog.Builder builder = new AlertDialog.Builder(context);
             builder.SetMessage("Позвонить по номеру " + number + "?");
-            builder.SetNeutralButton("Позвонить", (a, c) =>
+            builder.SetNeutralButton("Позвонить", (sender, args) =>
             {
                 Android.Net.Uri uri = Android.Net.Uri.Parse("tel:" + number);
                 Intent intent = new Intent(intentType, uri);
                 start(intent);
 
             });
-            builder.SetNegativeButton("Отмена", (a, c) => { });
+            builder.SetNegativeButton("Отмена", (sender, args) => { });
             builder.Show();
         }
     }

@@ -31,21 +31,21 @@ namespace RalmeFen.Helpers
             listView.RequestLayout();
         }
 
-        public static void SetListViewHeightBasedOnChildren(RecyclerView listView)
+        public static void SetListViewHeightBasedOnChildren(RecyclerView recyclerView)
         {
-            var adapter = listView.GetAdapter();
+            var adapter = recyclerView.GetAdapter();
             if (adapter == null)
                 return;
 
-            var childWidth = View.MeasureSpec.MakeMeasureSpec(listView.Width, MeasureSpecMode.Unspecified);
+            var childWidth = View.MeasureSpec.MakeMeasureSpec(recyclerView.Width, MeasureSpecMode.Unspecified);
             var totalHeight = 0;
 
             for (var i = 0; i < adapter.ItemCount; i++)
             {
-                var holder = listView.FindViewHolderForAdapterPosition(i);
+                var holder = recyclerView.FindViewHolderForAdapterPosition(i);
                 if (holder == null)
                 {
-                    holder = adapter.OnCreateViewHolder(listView, adapter.GetItemViewType(i));
+                    holder = adapter.OnCreateViewHolder(recyclerView, adapter.GetItemViewType(i));
                     adapter.OnBindViewHolder(holder, i);
                 }
                 if (holder != null)
@@ -59,10 +59,10 @@ namespace RalmeFen.Helpers
                 }
             }
 
-            var layoutParams = listView.LayoutParameters;
+            var layoutParams = recyclerView.LayoutParameters;
             layoutParams.Height = totalHeight;
-            listView.LayoutParameters = layoutParams;
-            listView.RequestLayout();
+            recyclerView.LayoutParameters = layoutParams;
+            recyclerView.RequestLayout();
         }
 
     }
