@@ -29,8 +29,7 @@ namespace RalmeFen.Helpers
 
         public static void Call(string number, Context context, Action<Intent> start)
         {
-            string intentType = null;
-            intentType = (int)Build.VERSION.SdkInt <= 22 ? Intent.ActionCall : Intent.ActionDial;
+            string intentType = (int)Build.VERSION.SdkInt <= 22 ? Intent.ActionCall : Intent.ActionDial;
 
             AlertDialog.Builder builder = new AlertDialog.Builder(context);
             builder.SetMessage("Позвонить по номеру " + number + "?");

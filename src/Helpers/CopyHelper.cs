@@ -8,8 +8,7 @@ namespace RalmeFen.Helpers
         public static void Copy(string text, Context context)
         {
             ClipboardManager clipboard = (ClipboardManager)context.GetSystemService(Context.ClipboardService);
-            var clip = ClipData.NewPlainText("", text);
-            clipboard.PrimaryClip = clip;
+            clipboard.PrimaryClip = ClipData.NewPlainText("", text);
 
             Toast.MakeText(context, string.Concat(text, " скопировано в буфер обмена"), ToastLength.Long).Show();
         }

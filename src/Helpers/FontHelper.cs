@@ -9,8 +9,7 @@ namespace RalmeFen.Helpers
         public static void SetFont(TextView textView, Context context)
         {
             var fontFile = "golos.ttf";
-            var font = Typeface.CreateFromAsset(context.Assets, fontFile);
-            textView.Typeface = font;
+            textView.Typeface = Typeface.CreateFromAsset(context.Assets, fontFile);
         }
 
     }
