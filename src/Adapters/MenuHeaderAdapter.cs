@@ -53,8 +53,7 @@ namespace RalmeFen.Adapters
             convertView = inflater.Inflate(Resource.Layout.activity_menu_item, null);
             convertView.FindViewById<TextView>(Resource.Id.itemName).Text = child.GetName();
             TextView itemBalance = convertView.FindViewById<TextView>(Resource.Id.itemBalance);
-            string balance = child.GetStringBalance();
-            itemBalance.Text = balance;
+            itemBalance.Text = child.GetStringBalance();
             itemBalance.SetTextColor(child.Balance < 0 ? Color.Rgb(219, 82, 75) : Color.Rgb(148, 178, 209));
             convertView.Click += delegate(object sender, EventArgs args)
             {

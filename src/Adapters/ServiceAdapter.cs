@@ -37,8 +37,7 @@ namespace RalmeFen.Adapters
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.service_recycler_item, parent, false);
-            var holder = new ServiceHolder(itemView);
-            return holder;
+            return new ServiceHolder(itemView);
         }
 
         public override long GetItemId(int position)
