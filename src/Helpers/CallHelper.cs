@@ -29,7 +29,7 @@ namespace RalmeFen.Helpers
 
         public static void Call(string number, Context context, Action<Intent> start)
         {
-            string intentType = (int)Build.VERSION.SdkInt <= 22 ? Intent.ActionCall : Intent.ActionDial;
+            string intentType = Build.VERSION.SdkInt <= BuildVersionCodes.LollipopMr1 ? Intent.ActionCall : Intent.ActionDial;
 
             AlertDialog.Builder builder = new AlertDialog.Builder(context);
             builder.SetMessage("Позвонить по номеру " + number + "?");

@@ -8,7 +8,7 @@ using Android.Content;
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, OMr1 = 27, P = 28 }
+    public enum BuildVersionCodes { Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, O = 26, OMr1 = 27, P = 28 }
 
     public static class Build
     {
