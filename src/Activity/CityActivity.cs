@@ -77,7 +77,7 @@ namespace RalmeFen.Activity
 
 			_cities = cities
 				.Where(c => c.Country_code == _countryCode)
-				.Select(c => new CityWithRegion(c, regions.FirstOrDefault(r => r.Code == c.Region_сode && r.Country_code == c.Country_code)))
+				.Select(c => new CityWithRegion(c, regions.FirstOrDefault(r => r.Code == c.Region_code && r.Country_code == c.Country_code)))
 				.OrderBy(c => c.GetFullName())
 				.ToList();
 			_selectedCity = _cities.FirstOrDefault(c => c.Code == _cityCode);

@@ -113,7 +113,7 @@ namespace RalmeFen.Activity
                         Id = c.Id
                     }).ToList();
 
-                    terminals.ForEach(c => c.Region = regions?.FirstOrDefault(reg => reg.Code == c.City?.Region_сode && reg.Country_code == c.City?.Country_code));
+                    terminals.ForEach(c => c.Region = regions?.FirstOrDefault(reg => reg.Code == c.City?.Region_code && reg.Country_code == c.City?.Country_code));
                    
                     LocalDb.SaveItem(new TerminalModel
                     {

@@ -14,7 +14,7 @@ namespace Shared.Models.Calculator
             return cities.Select(c => new CalculatorCity
             {
                 City = c,
-                Title = new CityWithRegion(c, regions.FirstOrDefault(r => r.Code == c.Region_сode && r.Country_code == c.Country_code)).GetFullName()
+                Title = new CityWithRegion(c, regions.FirstOrDefault(r => r.Code == c.Region_code && r.Country_code == c.Country_code)).GetFullName()
             }).ToList();
         }
     }
