@@ -85,7 +85,7 @@ namespace RalmeFen.FCM
             return false;
         }
 
-        public static async Task UnrgisterNotHub(int os, Context context)
+        public static async Task UnregisterNotHub(int os, Context context)
         {
             ILocalDb localDb = CommonDb.GetDb();
             FirebaseInstanceId instanceId = FirebaseInstanceId.Instance;

@@ -167,7 +167,7 @@ namespace RalmeFen.Activity.Supers
 
         protected virtual void LoadSyncElements() {}
 
-        protected bool ChechStrAndCache(string responceStr, string nameCache = null)
+        protected bool CheckStrAndCache(string responceStr, string nameCache = null)
         {
             Toast?.Cancel();
 
