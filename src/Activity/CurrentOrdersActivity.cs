@@ -32,7 +32,7 @@ namespace RalmeFen.Activity
         protected ProgressDialog ProgressDialog;
 
         private RecyclerView _currentOrderListView;
-        private CurrentOrderAdapter _curretnOrderAdapter;
+        private CurrentOrderAdapter _currentOrderAdapter;
         private LinearLayoutManager _ordersLayoutManager;
         private SwipeRefreshLayout _refresher;
         private FilterModel _filter;
@@ -226,17 +226,17 @@ namespace RalmeFen.Activity
                 w.Action = null;
                 w.Action += OnOrderClick;
             });
-            if (_curretnOrderAdapter == null)
+            if (_currentOrderAdapter == null)
             {
-                _curretnOrderAdapter = new CurrentOrderAdapter(this, _answer);
-                _curretnOrderAdapter.ItemClick += OnOrderClick;
-                _currentOrderListView.SetAdapter(_curretnOrderAdapter);
+                _currentOrderAdapter = new CurrentOrderAdapter(this, _answer);
+                _currentOrderAdapter.ItemClick += OnOrderClick;
+                _currentOrderListView.SetAdapter(_currentOrderAdapter);
             }
             else
             {
-                _curretnOrderAdapter.Answer.Clear();
-                _curretnOrderAdapter.Answer.AddRange(_answer);
-                _curretnOrderAdapter.NotifyDataSetChanged();
+                _currentOrderAdapter.Answer.Clear();
+                _currentOrderAdapter.Answer.AddRange(_answer);
+                _currentOrderAdapter.NotifyDataSetChanged();
             }
         }
 
@@ -244,7 +244,7 @@ namespace RalmeFen.Activity
         {
             try
             {
-                var order = _curretnOrderAdapter.Answer[position];
+                var order = _currentOrderAdapter.Answer[position];
                 var intent = new Android.Content.Intent(this, typeof(CurrentOrdersItemActivity));
                 intent.PutExtra("number", order.Sale_number);
                 intent.PutExtra("cargo_number", order.Cargo_number);
@@ -291,9 +291,9 @@ namespace RalmeFen.Activity
                         {
                             RunOnUiThread(() =>
                             {
-                                int positionStart = _curretnOrderAdapter.Answer.Count;
-                                _curretnOrderAdapter.Answer.AddRange(answer);
-                                _curretnOrderAdapter.NotifyItemRangeInserted(positionStart, itemCount);
+                                int positionStart = _currentOrderAdapter.Answer.Count;
+                                _currentOrderAdapter.Answer.AddRange(answer);
+                                _currentOrderAdapter.NotifyItemRangeInserted(positionStart, itemCount);
                             });
                         }
                         else
