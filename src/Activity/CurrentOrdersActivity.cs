@@ -45,8 +45,8 @@ namespace RalmeFen.Activity
         private TextInputEditText _password;
         private TextInputEditText _confirmPassword;
         private View _contentView;
-        private AlertDialog.Builder _dialog;
-        private AlertDialog dialogBuilder;
+        private AlertDialog.Builder _dialogBuilder;
+        private AlertDialog _dialog;
 
         internal static readonly string ChannelId = "my_notification_channel";
         
@@ -122,33 +122,33 @@ namespace RalmeFen.Activity
         {
             RunOnUiThread(() =>
             {
-                if (_dialog == null)
+                if (_dialogBuilder == null)
                 {
-                    _dialog = new AlertDialog.Builder(this);
-                    _dialog.SetView(_contentView);
-                    _dialog.SetTitle("Постоянный пароль");
-                    _dialog.SetMessage("После получения временного пароля, необходимо задать постоянный пароль");
-                    _dialog.SetPositiveButton("Сохранить", async (sender, args) =>
+                    _dialogBuilder = new AlertDialog.Builder(this);
+                    _dialogBuilder.SetView(_contentView);
+                    _dialogBuilder.SetTitle("Постоянный пароль");
+                    _dialogBuilder.SetMessage("После получения временного пароля, необходимо задать постоянный пароль");
+                    _dialogBuilder.SetPositiveButton("Сохранить", async (sender, args) =>
                     {
-                        dialogBuilder.Dismiss();
-                        dialogBuilder = null;
-                        _dialog.Dispose();
+                        _dialog.Dismiss();
                         _dialog = null;
+                        _dialogBuilder.Dispose();
+                        _dialogBuilder = null;
                         (_contentView.Parent as ViewGroup)?.RemoveView(_contentView);
                             await SetNewPassword(_password.Text, _confirmPassword.Text);
                     });
                 }
-                if (dialogBuilder != null)
+                if (_dialog != null)
                 {
                     if (!IsFinishing)
                     {
-                        dialogBuilder.Show();
+                        _dialog.Show();
                     }
                     return;
                 }
                 if (!IsFinishing)
                 {
-                    dialogBuilder = _dialog.Show();
+                    _dialog = _dialogBuilder.Show();
                 }
             });
         }
