@@ -24,7 +24,7 @@ namespace RalmeFen.Activity
         private ImageView _findOrderBtn;
 
         private global::Android.Support.V7.Widget.RecyclerView _historyOrderListView;
-        private HistoryItemOrderAdapter _curretnOrderAdapter;
+        private HistoryItemOrderAdapter _historyOrderAdapter;
         private global::Android.Support.V7.Widget.LinearLayoutManager _ordersLayoutManager;
         private XamarinRecyclerViewOnScrollListener _onScrollListener;
 
@@ -49,17 +49,17 @@ namespace RalmeFen.Activity
 
         private void InitHistoryData()
         {
-            if (_curretnOrderAdapter == null)
+            if (_historyOrderAdapter == null)
             {
-                _curretnOrderAdapter = new HistoryItemOrderAdapter(this, GetList());
-                _curretnOrderAdapter.ItemClick += OnOrderClick;
-                _historyOrderListView.SetAdapter(_curretnOrderAdapter);
+                _historyOrderAdapter = new HistoryItemOrderAdapter(this, GetList());
+                _historyOrderAdapter.ItemClick += OnOrderClick;
+                _historyOrderListView.SetAdapter(_historyOrderAdapter);
             }
             else
             {
-                _curretnOrderAdapter.Answer.Clear();
-                _curretnOrderAdapter.Answer.AddRange(GetList());
-                _curretnOrderAdapter.NotifyDataSetChanged();
+                _historyOrderAdapter.Answer.Clear();
+                _historyOrderAdapter.Answer.AddRange(GetList());
+                _historyOrderAdapter.NotifyDataSetChanged();
             }
         }
 
