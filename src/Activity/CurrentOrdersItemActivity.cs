@@ -92,7 +92,7 @@ namespace RalmeFen.Activity
         private Button InitGetDeliveryButton(OrderAnswer order)
         {
             Button deliveryBtn = FindViewById<Button>(Resource.Id.current_item_deliver_button);
-            deliveryBtn.Click += (object obj, EventArgs sender) =>
+            deliveryBtn.Click += (object sender, EventArgs args) =>
             {
                 Intent intent = new Intent(this, typeof(GetDeliveryActivity));
                 intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
@@ -112,8 +112,8 @@ namespace RalmeFen.Activity
 
         private Button InitChangeReceiptDateButton(OrderAnswer order)
         {
-            Button deliveryBtn = FindViewById<Button>(Resource.Id.current_item_change_receipt_button);
-            deliveryBtn.Click += (object obj, EventArgs sender) =>
+            Button changeReceiptBtn = FindViewById<Button>(Resource.Id.current_item_change_receipt_button);
+            changeReceiptBtn.Click += (object sender, EventArgs args) =>
             {
                 Intent intent = new Intent(this, typeof(ChangeReceiptDateActivity));
                 intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
@@ -122,19 +122,19 @@ namespace RalmeFen.Activity
 
             if (order.DeliveryRequest.IsThereChangingReceiptDate == true)
             {
-                deliveryBtn.Visibility = ViewStates.Visible;
+                changeReceiptBtn.Visibility = ViewStates.Visible;
             }
             else
             {
-                deliveryBtn.Visibility = ViewStates.Gone;
+                changeReceiptBtn.Visibility = ViewStates.Gone;
             }
-            return deliveryBtn;
+            return changeReceiptBtn;
         }
 
         private Button InitChangeDeliveryDateButton(OrderAnswer order)
         {
-            Button deliveryBtn = FindViewById<Button>(Resource.Id.current_item_change_delivery_button);
-            deliveryBtn.Click += (object obj, EventArgs sender) =>
+            Button changeDeliveryBtn = FindViewById<Button>(Resource.Id.current_item_change_delivery_button);
+            changeDeliveryBtn.Click += (object sender, EventArgs args) =>
             {
                 Intent intent = new Intent(this, typeof(ChangeDeliveryDateActivity));
                 intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
@@ -143,13 +143,13 @@ namespace RalmeFen.Activity
 
             if (order.DeliveryRequest.IsThereChangingDeliveryDate == true)
             {
-                deliveryBtn.Visibility = ViewStates.Visible;
+                changeDeliveryBtn.Visibility = ViewStates.Visible;
             }
             else
             {
-                deliveryBtn.Visibility = ViewStates.Gone;
+                changeDeliveryBtn.Visibility = ViewStates.Gone;
             }
-            return deliveryBtn;
+            return changeDeliveryBtn;
         }
 
         private void OnShowFilesBtnClick(object sender, EventArgs e)
@@ -209,8 +209,8 @@ namespace RalmeFen.Activity
 
                 try
                 {
-                    if (decimal.TryParse(_order?.Total?.Price.ToString(), out var a))
-                        _bill.Text = a.ToString("N", new NumberFormatInfo
+                    if (decimal.TryParse(_order?.Total?.Price.ToString(), out var price))
+                        _bill.Text = price.ToString("N", new NumberFormatInfo
                         {
                             NumberGroupSeparator = " ",
                             NumberDecimalSeparator = ","
@@ -231,22 +231,22 @@ namespace RalmeFen.Activity
                     var services = new ServiceAdapter(this, 0, _order.Service?.ToArray());
                     _services.SetAdapter(services);
                 }
-                var displayWidth = new DisplayMetrics();
-                WindowManager.DefaultDisplay.GetMetrics(displayWidth);
+                var displayMetrics = new DisplayMetrics();
+                WindowManager.DefaultDisplay.GetMetrics(displayMetrics);
 
-                var width = displayWidth.WidthPixels;
+                var width = displayMetrics.WidthPixels;
                 _requisites.SetIndicatorBounds(width - GetPixelFromDips(50), width - GetPixelFromDips(10));
                 var requisites = new RequisitesAdapter(this, _order.Customer, _order.Sender, _order.Recipient, _scroll);
                 _requisites.SetAdapter(requisites);
             }
         }
 
-        private int GetPixelFromDips(float pixels)
+        private int GetPixelFromDips(float dips)
         {
             // Get the screen's density scale
             var scale = Resources.DisplayMetrics.Density;
             // Convert the dps to pixels, based on density scale
-            return (int)(pixels * scale + 0.5f);
+            return (int)(dips * scale + 0.5f);
         }
 
         private void SetPaymentColor(Payment payment, TextView paymentTextView)
