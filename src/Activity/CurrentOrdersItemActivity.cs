@@ -96,7 +96,7 @@ namespace RalmeFen.Activity
             {
                 Intent intent = new Intent(this, typeof(GetDeliveryActivity));
                 intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
-                this.StartActivity(intent);
+                StartActivity(intent);
             };
 
             if (order.DeliveryRequest.IsThereDelivering == true)
@@ -117,7 +117,7 @@ namespace RalmeFen.Activity
             {
                 Intent intent = new Intent(this, typeof(ChangeReceiptDateActivity));
                 intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
-                this.StartActivity(intent);
+                StartActivity(intent);
             };
 
             if (order.DeliveryRequest.IsThereChangingReceiptDate == true)
@@ -138,7 +138,7 @@ namespace RalmeFen.Activity
             {
                 Intent intent = new Intent(this, typeof(ChangeDeliveryDateActivity));
                 intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
-                this.StartActivity(intent);
+                StartActivity(intent);
             };
 
             if (order.DeliveryRequest.IsThereChangingDeliveryDate == true)
