@@ -95,7 +95,7 @@ namespace RalmeFen.Activity
             deliveryBtn.Click += (object sender, EventArgs args) =>
             {
                 Intent intent = new Intent(this, typeof(GetDeliveryActivity));
-                intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
+                intent.PutExtra(CommonDeliveryFormActivity.OrderIntentId, JsonConvert.SerializeObject(order));
                 StartActivity(intent);
             };
 
@@ -116,7 +116,7 @@ namespace RalmeFen.Activity
             changeReceiptBtn.Click += (object sender, EventArgs args) =>
             {
                 Intent intent = new Intent(this, typeof(ChangeReceiptDateActivity));
-                intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
+                intent.PutExtra(CommonDeliveryFormActivity.OrderIntentId, JsonConvert.SerializeObject(order));
                 StartActivity(intent);
             };
 
@@ -137,7 +137,7 @@ namespace RalmeFen.Activity
             changeDeliveryBtn.Click += (object sender, EventArgs args) =>
             {
                 Intent intent = new Intent(this, typeof(ChangeDeliveryDateActivity));
-                intent.PutExtra("OrderIntentId", JsonConvert.SerializeObject(order));
+                intent.PutExtra(CommonDeliveryFormActivity.OrderIntentId, JsonConvert.SerializeObject(order));
                 StartActivity(intent);
             };
 
