@@ -144,9 +144,7 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles
                     typeCode: documentForm.Type_code,
                     number: documentForm.Number);
 
-                OrderDocument document = packet.result;
-
-                return document;
+                return packet.result;
             }
             catch
             {
