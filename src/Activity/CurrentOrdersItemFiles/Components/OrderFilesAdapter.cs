@@ -48,7 +48,7 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles.Components
                     break;
                 case OrderFileType.Photo:
                     string data = orderFile.Photo.Data;
-                    byte[] imageBytes = Base64.Decode(data, 0);
+                    byte[] imageBytes = Base64.Decode(data, Base64Flags.Default);
                     try
                     {
                         Bitmap bitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
