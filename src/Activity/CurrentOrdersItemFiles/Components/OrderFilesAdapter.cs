@@ -13,7 +13,7 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles.Components
 {
     public class OrderFilesAdapter: RecyclerView.Adapter
     {
-        public List<object> _data { get; private set; }
+        public List<object> Data { get; private set; }
 
         public event Action<OrderFile> OnClicked = delegate { };
 
@@ -25,7 +25,7 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles.Components
 
             viewHolder.ClearData();
 
-            object itemObject = _data[position];
+            object itemObject = Data[position];
             if (itemObject is string text)
             {
                 viewHolder.ViewForGroupTitle.Text = text;
@@ -65,8 +65,8 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles.Components
             viewHolder.Model = orderFile;
 
 
-            var isLastItem = position == _data.Count - 1;
-            var isLastElementInGroup = !isLastItem && _data[position + 1] is string;
+            var isLastItem = position == Data.Count - 1;
+            var isLastElementInGroup = !isLastItem && Data[position + 1] is string;
             if (isLastItem || isLastElementInGroup)
             {
                 viewHolder.ItemView.FindViewById<View>(Resource.Id.divider).Visibility = ViewStates.Gone;
@@ -87,10 +87,10 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles.Components
 
         public void SetData(List<object> data)
         {
-            _data = data;
+            Data = data;
             NotifyDataSetChanged();
         }
 
-        public override int ItemCount => _data?.Count ?? 0;
+        public override int ItemCount => Data?.Count ?? 0;
     }
 }
