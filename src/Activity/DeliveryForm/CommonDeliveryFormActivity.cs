@@ -83,8 +83,8 @@ namespace RalmeFen.Activity.DeliveryForm
             }
 
             var currentUser = AuthorizeHelper.GetCurrentUser();
-            var city = selectedTerminal.Id.ToString();
-            var schedulesPacket = WSRequestServices.GetAddressSchedule(currentUser == null, city);
+            var addressId = selectedTerminal.Id.ToString();
+            var schedulesPacket = WSRequestServices.GetAddressSchedule(currentUser == null, addressId);
             var schedules = schedulesPacket.result;
 
             if (schedules == null)
@@ -181,10 +181,10 @@ namespace RalmeFen.Activity.DeliveryForm
             string timeFromOriginal = borders.From?.Split(":")[0];
             string timeToOriginal = borders.To?.Split(":")[0];
 
-            bool filterOptions1 = int.TryParse(timeFromOriginal, out int workTimeFrom);
-            bool filterOptions2 = int.TryParse(timeToOriginal, out int workTimeTo);
+            bool isTimeFromParsed = int.TryParse(timeFromOriginal, out int workTimeFrom);
+            bool isTimeToParsed = int.TryParse(timeToOriginal, out int workTimeTo);
 
-            if (filterOptions1 && filterOptions2)
+            if (isTimeFromParsed && isTimeToParsed)
             {
                 options = options.Where(o => o.Value >= workTimeFrom && o.Value <= workTimeTo).ToList();
             }
@@ -208,7 +208,7 @@ namespace RalmeFen.Activity.DeliveryForm
             EditText editText = FindViewById<EditText>(Resource.Id.OptionsToTime_EditText_From);
             ImageButton clearButton = FindViewById<ImageButton>(Resource.Id.EditText_TimeFrom_Clear);
 
-            editText.Click += (object obj, EventArgs sender) =>
+            editText.Click += (object sender, EventArgs args) =>
             {
                 var options = DefineTimeOptions();
                 if (options == null)
@@ -240,7 +240,7 @@ namespace RalmeFen.Activity.DeliveryForm
             EditText editText = FindViewById<EditText>(Resource.Id.OptionsToTime_EditText_To);
             ImageButton clearButton = FindViewById<ImageButton>(Resource.Id.EditText_TimeTo_Clear);
 
-            editText.Click += (object obj, EventArgs sender) =>
+            editText.Click += (object sender, EventArgs args) =>
             {
                 var options = DefineTimeOptions();
                 if (options == null)
@@ -271,7 +271,7 @@ namespace RalmeFen.Activity.DeliveryForm
         {
             EditText editText = FindViewById<EditText>(Resource.Id.OptionsToDate_EditText);
 
-            editText.Click += (object obj, EventArgs sender) =>
+            editText.Click += (object sender, EventArgs args) =>
             {
                 this.ShowDatePicker(
                     onDateSelected: (selectedDate) =>
