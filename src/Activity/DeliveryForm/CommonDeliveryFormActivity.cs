@@ -199,8 +199,7 @@ namespace RalmeFen.Activity.DeliveryForm
 
         private EditText InitEditTextForMessage()
         {
-            EditText editTextForMessage = FindViewById<EditText>(Resource.Id.EditTextForMessage);
-            return editTextForMessage;
+            return FindViewById<EditText>(Resource.Id.EditTextForMessage);
         }
 
         private EditText InitEditTextForTimeFrom()
