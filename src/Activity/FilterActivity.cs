@@ -335,7 +335,7 @@ namespace RalmeFen.Activity
 
         private bool CheckButton(Button btn)
         {
-            return ((TextView) btn).CurrentTextColor == Color.Rgb(51, 73, 139);
+            return btn.CurrentTextColor == Color.Rgb(51, 73, 139);
         }
 
         private void SetBtnChecked(Button btn,bool mode)
@@ -343,12 +343,12 @@ namespace RalmeFen.Activity
             if (mode)
             {
                 btn.SetBackgroundResource(Resource.Drawable.period_btn_checked);
-                ((TextView)btn).SetTextColor(Color.Rgb(51, 73, 139));
+                btn.SetTextColor(Color.Rgb(51, 73, 139));
             }
             else
             {
                 btn.SetBackgroundResource(Resource.Drawable.period_btn);
-                ((TextView)btn).SetTextColor(Color.Rgb(153, 153, 153));
+                btn.SetTextColor(Color.Rgb(153, 153, 153));
             }
         }
 
