@@ -58,13 +58,13 @@ namespace RalmeFen.Activity
 
             _filter = LocalDb.GetFilter() ?? new FilterModel();
 
-            FindViewById<TextView>(Resource.Id.date_str1).Click += DateSelect_OnClick_From;
+            FindViewById<TextView>(Resource.Id.date_str1).Click += DateSelect_OnClick;
             _dateBegin = FindViewById<EditText>(Resource.Id.date_begin);
-            _dateBegin.Click += DateSelect_OnClick_From;
+            _dateBegin.Click += DateSelect_OnClick;
             _dateBegin.InputType = InputTypes.Null;
-            FindViewById<TextView>(Resource.Id.date_str2).Click += DateSelect_OnClick_From;
+            FindViewById<TextView>(Resource.Id.date_str2).Click += DateSelect_OnClick;
             _dateEnd = FindViewById<EditText>(Resource.Id.date_end);
-            _dateEnd.Click += DateSelect_OnClick_From;
+            _dateEnd.Click += DateSelect_OnClick;
             _dateEnd.InputType = InputTypes.Null;
 
             _dateBeginClearBtn = FindViewById<ImageButton>(Resource.Id.dateB_clear);
@@ -117,7 +117,7 @@ namespace RalmeFen.Activity
         }
 
 
-        private void DateSelect_OnClick_From(object sender, EventArgs e)
+        private void DateSelect_OnClick(object sender, EventArgs e)
         {
             var date = sender as TextView;
             if (date != null)
@@ -186,9 +186,9 @@ namespace RalmeFen.Activity
             var btn = sender as Button;
             var timeEnd = DateTime.Now;
             var timeBegin = DateTime.Now;
-            var mode = CheckButton(btn);
+            var isChecked = CheckButton(btn);
 
-            if (mode)
+            if (isChecked)
             {
                 SetClearPeriod();
                 _dateBegin.Text = string.Empty;
@@ -338,9 +338,9 @@ namespace RalmeFen.Activity
             return btn.CurrentTextColor == Color.Rgb(51, 73, 139);
         }
 
-        private void SetBtnChecked(Button btn,bool mode)
+        private void SetBtnChecked(Button btn,bool isChecked)
         {
-            if (mode)
+            if (isChecked)
             {
                 btn.SetBackgroundResource(Resource.Drawable.period_btn_checked);
                 btn.SetTextColor(Color.Rgb(51, 73, 139));
