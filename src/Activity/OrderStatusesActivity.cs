@@ -79,14 +79,14 @@ namespace RalmeFen.Activity
     {
       if (orderAnswer is { Status : { } } && orderAnswer.Status.Any())
       {
-        var lastOrDefault = orderAnswer.Status.LastOrDefault();
+        var lastStatus = orderAnswer.Status.LastOrDefault();
         
         var historyItem = new HistoryItemOrder()
         {
           Cargo_number = Number.ToUpper(),
-          StatusCode = lastOrDefault?.Code,
-          StatusString = lastOrDefault?.Name,
-          Date = lastOrDefault?.Date,
+          StatusCode = lastStatus?.Code,
+          StatusString = lastStatus?.Name,
+          Date = lastStatus?.Date,
         };
         LocalDb.SaveItem(historyItem);
       }
@@ -114,10 +114,10 @@ namespace RalmeFen.Activity
       }
     }
 
-    private int GetPixelFromDips(float pixels)
+    private int GetPixelFromDips(float dips)
     {
       var scale = Resources.DisplayMetrics.Density;
-      return (int)(pixels * scale + 0.5f);
+      return (int)(dips * scale + 0.5f);
     }
 
     public bool OnGroupClick(ExpandableListView parent, Android.Views.View clickedView, int groupPosition, long id)
