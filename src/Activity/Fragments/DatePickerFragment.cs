@@ -25,9 +25,7 @@ namespace RalmeFen.Activity.Fragments
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             DateTime currently = DateTime.Now;
-            DatePickerDialog dialog = new DatePickerDialog(Activity, this, currently.Year, currently.Month - 1, currently.Day);
-
-            return dialog;
+            return new DatePickerDialog(Activity, this, currently.Year, currently.Month - 1, currently.Day);
         }
 
         public void OnDateSet(Android.Widget.DatePicker view, int year, int monthOfYear, int dayOfMonth)
