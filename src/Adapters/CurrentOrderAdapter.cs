@@ -97,7 +97,7 @@ namespace RalmeFen.Adapters
         private void SetStatusColor(Status status, TextView statusTextView)
         {
             GradientDrawable shape;
-            if ((int)Build.VERSION.SdkInt >= 21) {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) {
                 shape = (GradientDrawable)_context.GetDrawable(Resource.Drawable.status_shape);
             } else {
                 shape = (GradientDrawable)ResourcesCompat.GetDrawable(_context.Resources, Resource.Drawable.status_shape, null);

@@ -75,7 +75,7 @@ namespace RalmeFen.Adapters
         private void SetStatusColor(string status, ImageView statusTextView)
         {
             GradientDrawable background;
-            if ((int) Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 background = (GradientDrawable) _context.GetDrawable(Resource.Drawable.small_circle);
             }
