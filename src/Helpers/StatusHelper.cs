@@ -51,7 +51,7 @@ namespace RalmeFen.Helpers
 
         public static Drawable GetIcon(Context context, string code)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 switch (code)
                 {
                     case "00": return context.GetDrawable(Resource.Drawable.status_new);
