@@ -38,23 +38,23 @@ namespace RalmeFen.Adapters
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            if (!(holder is CurrentHistoryItemHolder countryHolder)) return;
+            if (!(holder is CurrentHistoryItemHolder historyHolder)) return;
 
             var item = Answer[position];
             if (item == null) return;
 
             if (DateTime.TryParse(item.Date, out DateTime date))
             {
-                countryHolder.Date.Text = $" {item.StatusString} {date.ToString("dd.MM.yyyy")}";
+                historyHolder.Date.Text = $" {item.StatusString} {date.ToString("dd.MM.yyyy")}";
                 
             }
             else
             {
-                countryHolder.Date.Text = $" {item.StatusString}";
+                historyHolder.Date.Text = $" {item.StatusString}";
             }
-            countryHolder.Number.Text = $"№ {item.Cargo_number}";
-            FontHelper.SetFont(countryHolder.Number, _context);
-            SetStatusColor(item.StatusCode, countryHolder.StatusImage);
+            historyHolder.Number.Text = $"№ {item.Cargo_number}";
+            FontHelper.SetFont(historyHolder.Number, _context);
+            SetStatusColor(item.StatusCode, historyHolder.StatusImage);
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
@@ -72,7 +72,7 @@ namespace RalmeFen.Adapters
             ItemClick?.Invoke(this, position);
         }
 
-        private void SetStatusColor(string status, ImageView statusTextView)
+        private void SetStatusColor(string status, ImageView statusImageView)
         {
             GradientDrawable background;
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
@@ -114,7 +114,7 @@ namespace RalmeFen.Adapters
             }
 
             background.SetSize(10, 10);
-            statusTextView.Background = background;
+            statusImageView.Background = background;
         }
     }
 }
