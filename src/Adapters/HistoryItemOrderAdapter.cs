@@ -62,9 +62,7 @@ namespace RalmeFen.Adapters
             var itemView = LayoutInflater.From(parent.Context)
                 .Inflate(Resource.Layout.history_list_item_current, parent, false);
             
-            var vh = new CurrentHistoryItemHolder(itemView, OnClick);
-           
-            return vh;
+            return new CurrentHistoryItemHolder(itemView, OnClick);
         }
 
         private void OnClick(int position)
