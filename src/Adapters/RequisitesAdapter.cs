@@ -22,23 +22,23 @@ namespace RalmeFen.Adapters
         {
             _context = context;
             _groups = new List<List<Partner>>();
-            var names = new List<Partner>();
+            var partners = new List<Partner>();
             if (null != customer)
             {
-                names.Add(customer);
-                _groups.Add(names);
+                partners.Add(customer);
+                _groups.Add(partners);
                 _roles.Add(0);
             }
             if (null != sender)
             {
-                names = new List<Partner> { sender };
-                _groups.Add(names);
+                partners = new List<Partner> { sender };
+                _groups.Add(partners);
                 _roles.Add(1);
             }
             if (null != recipient)
             {
-                names = new List<Partner> { recipient };
-                _groups.Add(names);
+                partners = new List<Partner> { recipient };
+                _groups.Add(partners);
                 _roles.Add(2);
             }
 
@@ -140,7 +140,7 @@ namespace RalmeFen.Adapters
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
         {
-            var headerName = _groups[groupPosition][0];
+            var partner = _groups[groupPosition][0];
             var inflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
             convertView = inflater.Inflate(Resource.Layout.currentOrder_recycler_requsites_header, null);
             var icon = convertView.FindViewById<ImageView>(Resource.Id.currentOrderRecyclerRequisitesHeaderIcon);
@@ -161,7 +161,7 @@ namespace RalmeFen.Adapters
                     break;
             }
             convertView.FindViewById<TextView>(Resource.Id.currentOrderRecyclerRequisitesHeaderName).Text =
-                headerName.Short_name;
+                partner.Short_name;
             return convertView;
         }
         public override bool IsChildSelectable(int groupPosition, int childPosition)
