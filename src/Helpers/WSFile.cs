@@ -32,8 +32,8 @@ namespace RalmeFen.Helpers
 
         static void SaveToDownloads(Android.App.Activity activity, byte[] fileBytes, string fileName)
         {
-            var documentsDirectory = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads);
-            var filePath = Path.Combine(documentsDirectory.ToString(), fileName);
+            var downloadsDirectory = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads);
+            var filePath = Path.Combine(downloadsDirectory.ToString(), fileName);
             File.WriteAllBytes(filePath, fileBytes);
 
             activity.RunOnUiThread(() =>
