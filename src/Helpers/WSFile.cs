@@ -26,8 +26,7 @@ namespace RalmeFen.Helpers
             intent.SetDataAndType(uri, GetMimeDataTypeFromFileName(fileName));
             intent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission | Android.Content.ActivityFlags.NoHistory);
 
-            Android.Content.Intent openIntent = Android.Content.Intent.CreateChooser(intent, "Open With");
-            activity.StartActivity(openIntent);
+            activity.StartActivity(Android.Content.Intent.CreateChooser(intent, "Open With"));
         }
 
         static void SaveToDownloads(Android.App.Activity activity, byte[] fileBytes, string fileName)
