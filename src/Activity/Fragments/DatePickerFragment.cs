@@ -30,11 +30,11 @@ namespace RalmeFen.Activity.Fragments
 
         public void OnDateSet(Android.Widget.DatePicker view, int year, int monthOfYear, int dayOfMonth)
         {
-            // ╘юЁьрЄшЁґхь фрҐє
+            // Форматируем дату
             DateTime selectedDate = new DateTime(year, monthOfYear + 1, dayOfMonth);
             Log.Debug(TAG, selectedDate.ToLongDateString());
             
-           // яхЁхфрхь тёяючрҐхы№эющ ЄґэъЎшш т шэҐхЁЄхщё
+           // передаем вспомогательной функции в интерфейс
             _dateSelectedHandler(selectedDate);
         }
     }
