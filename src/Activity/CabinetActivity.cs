@@ -34,7 +34,7 @@ namespace RalmeFen.Activity
     private TextView _phone;
 
     protected override int ResourceId => Resource.Layout.Cabinet;
-    protected override string TitleBat => "Профиль";
+    protected override string TitleBar => "Профиль";
     protected override bool IsShowLoader => true;
 
     protected override void LoadSyncElements()

@@ -67,7 +67,7 @@ namespace RalmeFen.Activity
 
         protected override int ResourceId => Resource.Layout.activity_calculator_form;
 
-        protected override string TitleBat => "Калькулятор";
+        protected override string TitleBar => "Калькулятор";
 
         protected override bool IsShowLoader => true;
 

@@ -39,7 +39,7 @@ namespace RalmeFen.Activity
         private ListView _resultsListView;
 
         protected override int ResourceId => Resource.Layout.CalculatorResultActivity;
-        protected override string TitleBat => "Стоимость заказа";
+        protected override string TitleBar => "Стоимость заказа";
         protected override bool IsShowLoader => true;
 
 

@@ -32,7 +32,7 @@ namespace RalmeFen.Activity
 
         protected override int ResourceId => Resource.Layout.CargoParametersActivity;
 
-        protected override string TitleBat => "Параметры груза";
+        protected override string TitleBar => "Параметры груза";
 
         private InputWithCleverKeyboard _length;
         private InputWithCleverKeyboard _width;

@@ -38,7 +38,7 @@ namespace RalmeFen.Activity
 
 		protected override int ResourceId => Resource.Layout.activity_city;
 
-		protected override string TitleBat => WSString.EnterCityHint;
+		protected override string TitleBar => WSString.EnterCityHint;
 
 		protected override void LoadSyncElements()
 		{

@@ -26,7 +26,7 @@ namespace RalmeFen.Activity
         private InputWithCleverKeyboard _txtParam;
 
         protected override int ResourceId => Resource.Layout.ConfirmCodeActivityLayout;
-        protected override string TitleBat => "Проверочный код";
+        protected override string TitleBar => "Проверочный код";
 
         protected override void LoadSyncElements()
         {

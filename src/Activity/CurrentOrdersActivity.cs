@@ -52,7 +52,7 @@ namespace RalmeFen.Activity
         
         protected override int ResourceId => Resource.Layout.burger_current_orders;
 
-        protected override string TitleBat => "Текущие заказы";
+        protected override string TitleBar => "Текущие заказы";
 
         protected override bool IsShowLoader => true;
 

@@ -48,7 +48,7 @@ namespace RalmeFen.Activity
 
         protected override int ResourceId => Resource.Layout.burger_current_orders_item;
 
-        protected override string TitleBat => "";
+        protected override string TitleBar => "";
 
         protected override bool IsShowLoader => true;
         protected override void LoadSyncElements()

@@ -48,7 +48,7 @@ namespace RalmeFen.Activity
         private ImageButton _dateEndClearBtn;
 
         protected override int ResourceId => Resource.Layout.filter_order;
-        protected override string TitleBat => $"Фильтр заказов";
+        protected override string TitleBar => $"Фильтр заказов";
 
         protected override void LoadSyncElements()
         {

@@ -31,7 +31,7 @@ namespace RalmeFen.Activity
         private const int FindResult = 1;
 
         protected override int ResourceId => Resource.Layout.find_order;
-        protected override string TitleBat => "Отследить груз";
+        protected override string TitleBar => "Отследить груз";
 
         public List<HistoryItemOrder> GetList() { return LocalDb.GetOrderSearchHistory(); }
 

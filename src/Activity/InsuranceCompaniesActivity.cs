@@ -28,7 +28,7 @@ namespace RalmeFen.Activity
         private string _cargoTypeCode;
 
         protected override int ResourceId => Resource.Layout.insuranceCompany;
-        protected override string TitleBat => "Страховая компания";
+        protected override string TitleBar => "Страховая компания";
         protected override bool IsShowLoader => true;
 
         protected override void LoadSyncElements()

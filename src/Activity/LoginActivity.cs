@@ -33,7 +33,7 @@ namespace RalmeFen.Activity
         private LinearLayout _findOrder, _calculator, _terminals;
 
         protected override int ResourceId { get => Resource.Layout.activity_login; }
-        protected override string TitleBat => "";
+        protected override string TitleBar => "";
         protected override int? ResourceBar { get; }
 
         LinearLayout _loginLayout, _passwordLayout;

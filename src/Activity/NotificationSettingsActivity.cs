@@ -45,7 +45,7 @@ namespace RalmeFen.Activity
     private NotificationSettingsAdapter _adapter;
 
     protected override int ResourceId => Resource.Layout.NotificationSettings;
-    protected override string TitleBat => "Настройка оповещений";
+    protected override string TitleBar => "Настройка оповещений";
     protected override bool IsShowLoader => true;
 
     protected override void LoadSyncElements()

@@ -28,7 +28,7 @@ namespace RalmeFen.Activity
     private ImageButton _clearBtn;
 
     protected override int ResourceId => Resource.Layout.OrderStatuses;
-    protected override string TitleBat => "Поиск груза";
+    protected override string TitleBar => "Поиск груза";
     protected override bool IsShowLoader => true;
 
     private string Number { get; set; }

@@ -16,7 +16,7 @@ namespace RalmeFen.Activity
         private WebView _webView;
 
         protected override int ResourceId => Resource.Layout.quiz;
-        protected override string TitleBat => WSString.QuizTitle;
+        protected override string TitleBar => WSString.QuizTitle;
 
         protected override void LoadSyncElements()
         {

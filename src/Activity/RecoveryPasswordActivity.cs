@@ -48,7 +48,7 @@ namespace RalmeFen.Activity
         }
 
         protected override int ResourceId => Resource.Layout.RecoveryPassActivityLayout;
-        protected override string TitleBat => "Cбросить пароль";
+        protected override string TitleBar => "Cбросить пароль";
 
         protected override async void LoadSyncElements()
         {

@@ -88,7 +88,7 @@ namespace RalmeFen.Activity
 
 		protected override int ResourceId => Resource.Layout.activity_registry;
 
-		protected override string TitleBat => "Регистрация";
+		protected override string TitleBar => "Регистрация";
 
 		#endregion Override опредения
 

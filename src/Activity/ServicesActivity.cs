@@ -40,7 +40,7 @@ namespace RalmeFen.Activity
     private bool _haveDoc;
 
     protected override int ResourceId => Resource.Layout.Services;
-    protected override string TitleBat => "Дополнительные услуги";
+    protected override string TitleBar => "Дополнительные услуги";
     protected override bool IsShowLoader => true;
 
     protected override void LoadSyncElements()

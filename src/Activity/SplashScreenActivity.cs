@@ -30,7 +30,7 @@ namespace RalmeFen.Activity
     public class SplashScreenActivity : BaseActivity, Animator.IAnimatorListener
     {
         protected override int ResourceId { get => Resource.Layout.activity_splashscreen; }
-        protected override string TitleBat => "";
+        protected override string TitleBar => "";
         protected override int? ResourceBar { get; }
 
         internal static readonly string CHANNEL_ID = "dallevia_notification_channel";

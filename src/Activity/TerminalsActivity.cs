@@ -25,7 +25,7 @@ namespace RalmeFen.Activity
         private List<Terminal> _terminals = new List<Terminal>();
 
         protected override int ResourceId => Resource.Layout.terminals;
-        protected override string TitleBat => WSString.TerminalsTitle;
+        protected override string TitleBar => WSString.TerminalsTitle;
 
         protected override void LoadSyncElements()
         {

@@ -36,7 +36,7 @@ namespace RalmeFen.Activity
         private Button _showOnMap;
 
         protected override int ResourceId => Resource.Layout.terminals_card;
-        protected override string TitleBat => WSString.TerminalsTitle;
+        protected override string TitleBar => WSString.TerminalsTitle;
         protected override bool IsShowLoader => true;
 
         protected override void LoadSyncElements()

@@ -27,7 +27,7 @@ namespace RalmeFen.Activity.CurrentOrdersItemFiles
         private List<OrderFile> _files;
 
         protected override int ResourceId => Resource.Layout.activity_current_orders_item_files;
-        protected override string TitleBat => "Документы по заказу";
+        protected override string TitleBar => "Документы по заказу";
         protected override bool IsShowLoader => true;
         private string _saleNumber => Intent.GetStringExtra("saleNumber");
 

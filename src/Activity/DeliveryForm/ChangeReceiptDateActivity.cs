@@ -6,7 +6,7 @@ namespace RalmeFen.Activity.DeliveryForm
     [Activity(Theme = "@style/MyCustomTheme", Label = "RalmeFen", Icon = "@drawable/icon", NoHistory = true)]
     public class ChangeReceiptDateActivity : CommonDeliveryFormActivity
     {
-        protected override string TitleBat => "Изменить дату получения груза";
+        protected override string TitleBar => "Изменить дату получения груза";
         protected override DeliveryFormType DeliveryFormType => DeliveryFormType.ChangeReceiptDate;
     }
 }

@@ -36,7 +36,7 @@ namespace RalmeFen.Activity.DeliveryForm
         private List<Schedule> _schedules;
 
         protected override int ResourceId => Resource.Layout.activity_deliveryForm;
-        protected override string TitleBat => null;
+        protected override string TitleBar => null;
         protected override bool IsShowLoader => true;
         protected virtual DeliveryFormType DeliveryFormType => DeliveryFormType.GetDelivery;
         private string _message => _editTextForMessage.Text;

@@ -6,7 +6,7 @@ namespace RalmeFen.Activity.DeliveryForm
     [Activity(Theme = "@style/MyCustomTheme", Label = "RalmeFen", Icon = "@drawable/icon", NoHistory = true)]
     public class GetDeliveryActivity : CommonDeliveryFormActivity
     {
-        protected override string TitleBat => "Заказать доставку";
+        protected override string TitleBar => "Заказать доставку";
         protected override DeliveryFormType DeliveryFormType => DeliveryFormType.GetDelivery;
     }
 }

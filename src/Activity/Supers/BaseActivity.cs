@@ -20,7 +20,7 @@ namespace RalmeFen.Activity.Supers
     public abstract class BaseActivity : PermissionActivity
     {
         protected abstract int ResourceId { get; }
-        protected abstract string TitleBat { get; }
+        protected abstract string TitleBar { get; }
         protected abstract int? ResourceBar { get; }
 
         protected virtual bool IsShowLoader => false;
@@ -91,7 +91,7 @@ namespace RalmeFen.Activity.Supers
             {
                 if (ResourceBar != null)
                 {
-                    SupportActionBar.Title = TitleBat;
+                    SupportActionBar.Title = TitleBar;
                     SupportActionBar.SetHomeAsUpIndicator((int) ResourceBar);
                     SupportActionBar.SetDisplayHomeAsUpEnabled(true);
                 }

@@ -15,7 +15,7 @@ namespace RalmeFen.Activity._test
         private Android.Support.V4.Widget.NestedScrollView _scrollView;
 
         protected override int ResourceId => Resource.Layout.test_activity;
-        protected override string TitleBat => "Тест";
+        protected override string TitleBar => "Тест";
 
         protected override bool IsShowLoader => true;
 
