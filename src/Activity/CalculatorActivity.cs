@@ -27,7 +27,6 @@ using RalmeFen.Helpers;
 using Exception = System.Exception;
 using Orientation = Android.Widget.Orientation;
 using Newtonsoft.Json;
-using KeyboardHelpers = RalmeFen.Helpers.KeyboardHelper;
 using DalleVia.Models.Database;
 
 namespace RalmeFen.Activity
@@ -83,14 +82,14 @@ namespace RalmeFen.Activity
 
             _from = FindViewById<AutocompleteWithCleverKeyboard>(Resource.Id.activity_calculator_input_from);
             _from.TextChanged += OnFromTextViewChange;
-            _from.ItemClick += (sender, args) => { KeyboardHelpers.HideKeyboard(this); };
+            _from.ItemClick += (sender, args) => { KeyboardHelper.HideKeyboard(this); };
             _from.Threshold = 1;
             _from.IsBackground = false;
 
             _to = FindViewById<AutocompleteWithCleverKeyboard>(Resource.Id.activity_calculator_input_to);
             _to.TextChanged += OnToTextViewChange;
             _to.IsBackground = false;
-            _to.ItemClick += (sender, args) => { KeyboardHelpers.HideKeyboard(this); };
+            _to.ItemClick += (sender, args) => { KeyboardHelper.HideKeyboard(this); };
             _to.Threshold = 1;
 
             _scroll = FindViewById<ScrollView>(Resource.Id.scroll_calculator_align);
@@ -118,7 +117,7 @@ namespace RalmeFen.Activity
                 var editText = sender as EditText;
                 if (args.KeyCode == Keycode.Enter)
                 {
-                    KeyboardHelpers.HideKeyboard(this);
+                    KeyboardHelper.HideKeyboard(this);
                     return;
                 }
 
@@ -470,7 +469,7 @@ namespace RalmeFen.Activity
             switch (item.ItemId)
             {
                 case Android.Resource.Id.Home:
-                    KeyboardHelpers.HideKeyboard(this);
+                    KeyboardHelper.HideKeyboard(this);
                     MDrawerLayout.OpenDrawer((int)GravityFlags.Left);
                     return true;
                 case Resource.Id.basket_clear_activity_action:
