@@ -163,7 +163,7 @@ namespace RalmeFen.Activity
                     {
                         if (result.Validate?.Count > 0)
                         {
-                            var message = result.Validate.Keys.Aggregate(string.Empty, (current1, validKey) => result.Validate[validKey].Aggregate(current1, (current, error1) => current + (error1 + " ")));
+                            var message = result.Validate.Keys.Aggregate(string.Empty, (errorsText, validKey) => result.Validate[validKey].Aggregate(errorsText, (text, validError) => text + (validError + " ")));
                             RunOnUiThread(() => { Toast = Toast.MakeText(this, message, ToastLength.Long); Toast.Show(); });
                             isShow = false;
                             return;
